@@ -116,7 +116,9 @@ namespace CyviZa
                 // opening quote; a declaration written as p = "uri" or with single quotes breaks
                 // this offset.
                 var s2 = arrstring[i].IndexOf("\"", arrstring[i].IndexOf("=", StringComparison.Ordinal) + 2, StringComparison.Ordinal);
-                result = result + " xmlns:" + arrstring[i].Substring(0, s2 + 1);
+                var declaration = " xmlns:" + arrstring[i].Substring(0, s2 + 1);
+                // A signed document repeats its declarations on SignedInfo: each is taken once.
+                if (!result.Contains(declaration)) result = result + declaration;
             }
             return result;
         }

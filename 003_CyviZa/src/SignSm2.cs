@@ -111,7 +111,9 @@ namespace CyviZa
                 // The start offset of "=" plus 2 assumes the form p="uri" with double quotes and
                 // no spaces; other spellings give a wrong substring or an exception.
                 var s2 = arrstring[i].IndexOf("\"", arrstring[i].IndexOf("=", StringComparison.Ordinal) + 2, StringComparison.Ordinal);
-                result = result + " xmlns:" + arrstring[i].Substring(0, s2 + 1);
+                var declaration = " xmlns:" + arrstring[i].Substring(0, s2 + 1);
+                // A signed document repeats its declarations on SignedInfo: each is taken once.
+                if (!result.Contains(declaration)) result = result + declaration;
             }
             return result;
         }
