@@ -31,7 +31,7 @@ namespace BrideRo.SecureAPI
                 // Only items that both sign and PEM-encode successfully are added, so the list may
                 // be shorter than xmlList.
                 List<CertFileInfo> fileInfos = new List<CertFileInfo>( );
-                SWHSM Swhsm = new SWHSM( );
+                TORVOVIO Swhsm = new TORVOVIO( );
                 SignSm2 swSign = new SignSm2( Swhsm );
                 // The device is opened before the result code is checked, so the check below
                 // refers to this call.

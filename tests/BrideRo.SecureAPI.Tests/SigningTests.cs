@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Security.Cryptography.Xml;
+using System.Text;
+using System.Xml;
+using BrideRo.SecureAPI;
+using BrideRo.SecureAPI.Core;
+using BrideRo.SecureAPI.SignatureCert;
+using BrideRo.SecureAPI.W3C;
+using Xunit;
+
+/// <summary>
+/// J1–J5: the batch signers and the single-message signers. The card stand-in keeps one state a
+/// process, so every class that touches it runs in the one collection "card".
+/// </summary>
+[Collection("card")]
+public class SigningTests
+{
+    static SigningTests()
+    {
+        Assert.NotNull(Card.Cert);
+    }
+
+    private static Dictionary<string, string> TwoMessages()
+    {
+        return new Dictionary<string, string> { { "a.xml", Card.Xml }, { "b.xml", Card.Xml.Replace("A1", "A2") } };
+    }
+
+    /// <summary>
+    /// Checks the envelopes of a batch and gives back the signed messages they carry.
+    /// </summary>
+    private static List<XmlDocument> Envelopes(List<CertFileInfo> infos)
+    {
+        Assert.NotNull(infos);
+        Assert.Equal(2, infos.Count);
+        Assert.True(string.CompareOrdinal(infos[1].CertFileNo, infos[0].CertFileNo) > 0);
+        var messages = new List<XmlDocument>();
+        foreach (CertFileInfo info in infos)
+        {
+            XmlDocument envelope = Card.Load(Encoding.UTF8.GetString(info.CertFile));
+            Assert.Equal("http://www.chinaport.gov.cn/dxp", envelope.DocumentElement.NamespaceURI);
+            Assert.Equal(info.CertFileNo, Card.Text(envelope, "CopMsgId"));
+            Assert.StartsWith("SENDER01", info.CertFileNo);
+            Assert.Equal("SENDER01", Card.Text(envelope, "SenderId"));
+            Assert.Equal("RECEIVER", Card.Text(envelope, "ReceiverId"));
+            Assert.Equal("CEB311Message", Card.Text(envelope, "MsgType"));
+            messages.Add(Card.Load(Encoding.UTF8.GetString(Convert.FromBase64String(Card.Text(envelope, "Data")))));
+        }
+        return messages;
+    }
+
+    private static void AssertSigned(XmlDocument message, string digest)
+    {
+        Assert.Equal(1, message.GetElementsByTagName("Signature", Card.Ds).Count);
+        Assert.Equal(digest, Card.Text(message, "DigestValue"));
+        Assert.Equal(Card.CertNo, Card.Text(message, "KeyName"));
+        Assert.Equal(Card.CertBase64, Card.Text(message, "X509Certificate"));
+        byte[] signedInfo = Encoding.UTF8.GetBytes(SignatureCert.CreatSignedInfoXml(digest));
+        Assert.True(Card.Verifies(signedInfo, Card.Text(message, "SignatureValue")));
+    }
+
+    [Fact]
+    public void CustomIkey_SignsEachMessageOnTheCard_AndWrapsItInAnEnvelope()
+    {
+        List<XmlDocument> messages = Envelopes(CustomIkey.DxpMsgSignForXmlPem(TwoMessages(), Card.Pin, "SENDER01", "RECEIVER", "CEB311Message"));
+        AssertSigned(messages[0], Card.Digest("SM3", Card.Xml));
+        Assert.Contains("A2", messages[1].OuterXml);
+    }
+
+    [Fact]
+    public void CustomIkey_LeavesOutWhatAWrongPinCannotSign_AndGivesNullWithoutACard()
+    {
+        Assert.Empty(CustomIkey.DxpMsgSignForXmlPem(TwoMessages(), "000000", "SENDER01", "RECEIVER", "CEB311Message"));
+        string key = Environment.GetEnvironmentVariable("CARD_KEY");
+        Environment.SetEnvironmentVariable("CARD_KEY", key + ".missing");
+        try
+        {
+            SecureCardUtils.SpcClearEnv();
+            Assert.Null(CustomIkey.DxpMsgSignForXmlPem(TwoMessages(), Card.Pin, "SENDER01", "RECEIVER", "CEB311Message"));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("CARD_KEY", key);
+        }
+    }
+
+    [Fact]
+    public void CustomZenmemexJce_SignsThroughTheSdfDevice()
+    {
+        List<XmlDocument> messages = Envelopes(CustomZenmemexJce.DxpMsgSignForXmlPem(TwoMessages(), 1, Card.CertFile, "SENDER01", "RECEIVER", "CEB311Message"));
+        AssertSigned(messages[0], Card.Digest("SHA-1", Card.Xml));
+        // A key index the device does not hold signs nothing.
+        Assert.Empty(CustomZenmemexJce.DxpMsgSignForXmlPem(TwoMessages(), 7, Card.CertFile, "SENDER01", "RECEIVER", "CEB311Message"));
+    }
+
+    [Fact]
+    public void CustomZenmemexSM2_SignsThroughTheHsm_AndGivesNullWhenItCannotOpen()
+    {
+        List<XmlDocument> messages = Envelopes(CustomZenmemexSM2.DxpMsgSignForXmlPem(TwoMessages(), 0, Card.CertFile, "SENDER01", "RECEIVER", "CEB311Message"));
+        Assert.Equal(1, messages[0].GetElementsByTagName("Signature", Card.Ds).Count);
+        Assert.Equal(Card.CertBase64, Card.Text(messages[0], "X509Certificate"));
+        string dir = Environment.GetEnvironmentVariable("HSM_KEY_DIR");
+        Environment.SetEnvironmentVariable("HSM_KEY_DIR", Path.Combine(dir, "missing"));
+        try
+        {
+            Assert.Null(CustomZenmemexSM2.DxpMsgSignForXmlPem(TwoMessages(), 0, Card.CertFile, "SENDER01", "RECEIVER", "CEB311Message"));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("HSM_KEY_DIR", dir);
+        }
+    }
+
+    [Fact]
+    public void SignatureCert_DoSignAndDoRSASign_SignOneMessageOnTheCard()
+    {
+        Assert.True(SecureCardUtils.SpcInitEnvEx().IsSuccess);
+        AssertSigned(Card.Load(SignatureCert.DoSign(Card.Xml, Card.Pin)), Card.Digest("SM3", Card.Xml));
+        AssertSigned(Card.Load(SignatureCert.DoRSASign(Card.Xml, Card.Pin)), Card.Digest("SHA-1", Card.Xml));
+        Assert.Equal(string.Empty, SignatureCert.DoSign(Card.Xml, "000000"));
+        Assert.Equal(string.Empty, SignatureCert.DoSign("<not xml", Card.Pin));
+    }
+
+    [Fact]
+    public void Sm2Utils_Sm2Sign_EnvelopsASignatureOverTheCanonicalDocument()
+    {
+        Assert.True(SecureCardUtils.SpcInitEnvEx().IsSuccess);
+        Assert.True(SecureCardUtils.SpcVerifyPin(Card.Pin).IsSuccess);
+        Result result = Sm2Utils.Sm2Sign(Encoding.UTF8.GetBytes(Card.Xml));
+        Assert.Equal(0, result.code);
+        XmlDocument signed = Card.Load(Encoding.UTF8.GetString(result.data));
+        Assert.Equal(1, signed.GetElementsByTagName("Signature", Card.Ds).Count);
+
+        var unsigned = new XmlDocument();
+        unsigned.LoadXml(Card.Xml);
+        Assert.Equal(Card.Digest("SHA-1", Canonical(unsigned)), Card.Text(signed, "DigestValue"));
+        Assert.Equal(Card.CertNo, Card.Text(signed, "KeyName"));
+        Assert.Equal(Card.CertBase64, Card.Text(signed, "X509Certificate"));
+        string signedInfo = Canonical(Card.Load(signed.GetElementsByTagName("SignedInfo", Card.Ds)[0].OuterXml));
+        Assert.True(Card.Verifies(Encoding.UTF8.GetBytes(signedInfo), Card.Text(signed, "SignatureValue")));
+    }
+
+    private static string Canonical(XmlDocument doc)
+    {
+        var transform = new XmlDsigC14NTransform();
+        transform.LoadInput(doc);
+        using (var reader = new StreamReader((Stream)transform.GetOutput(typeof(Stream))))
+        {
+            return reader.ReadToEnd();
+        }
+    }
+}
