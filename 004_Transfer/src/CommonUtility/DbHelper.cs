@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Transactions;
-using ValvaZo.Framework.DeluxeWorks.Library.Data;
-using ValvaZo.Framework.DeluxeWorks.Library.Data.Builder;
-using ValvaZo.Framework.DeluxeWorks.Library.Data.Mapping;
+using ChinaCustoms.Framework.DeluxeWorks.Library.Data;
+using ChinaCustoms.Framework.DeluxeWorks.Library.Data.Builder;
+using ChinaCustoms.Framework.DeluxeWorks.Library.Data.Mapping;
 
 namespace CommonUtility
 {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Text;
-using ValvaZo.Framework.DeluxeWorks.Library.Core;
+using ChinaCustoms.Framework.DeluxeWorks.Library.Core;
 
 namespace CommonUtility
 {
@@ -120,7 +120,7 @@ namespace CommonUtility
         public static int GetCount(string typeName, string num, string whereString)
         {
             IDBObject instance;
-            instance = ValvaZo.Framework.DeluxeWorks.Library.Core.TypeCreator.CreateInstance(typeName) as IDBObject;
+            instance = ChinaCustoms.Framework.DeluxeWorks.Library.Core.TypeCreator.CreateInstance(typeName) as IDBObject;
             return Helper.GetCount(instance, num, whereString);
         }
 
@@ -187,7 +187,7 @@ namespace CommonUtility
         public static DataTable GetList(string typeName, string num, string whereString, string sortExpression, int startRowIndex, int maximumRows)
         {
             IDBObject instance;
-            instance = ValvaZo.Framework.DeluxeWorks.Library.Core.TypeCreator.CreateInstance(typeName) as IDBObject;
+            instance = ChinaCustoms.Framework.DeluxeWorks.Library.Core.TypeCreator.CreateInstance(typeName) as IDBObject;
             return Helper.GetList(instance, num, whereString, sortExpression, startRowIndex, maximumRows);
         }
 

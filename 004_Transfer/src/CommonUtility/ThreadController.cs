@@ -47,6 +47,7 @@ namespace CommonUtility
                         return value;
                     }
                     ThreadRunner stopped = this.runnerList[runner.Name];
+                    stopped.Timer.Dispose();
                     stopped.Timer = null;
                     stopped.CurrentThread = null;
                     this.runnerList.Remove(runner.Name);
@@ -66,6 +67,7 @@ namespace CommonUtility
         {
             foreach (ThreadRunner runner in this.runnerList.Values)
             {
+                runner.Timer.Dispose();
                 runner.CurrentThread.Abort();
             }
             this.runnerList.Clear();
