@@ -1,6 +1,9 @@
 namespace Transfer.Worker {
     using System;
+    using System.Collections.Generic;
     using System.Text;
+
+    using ChinaCustoms.Framework.DeluxeWorks.Library.Core;
 
     using CommonUtility;
 
@@ -82,10 +85,70 @@ namespace Transfer.Worker {
         }
 
         /// <summary>
-        /// Always returns false, so DoRun reports no work done on every cycle.
+        /// Receives through the receiver's handler, decodes each value, routes it by its transfer
+        /// map, encodes it for the map's sender and sends it; a value that fails is logged as an
+        /// error and the others go on. Returns false when nothing was received.
         /// </summary>
         public static bool Transfer(ReceiveConfig receiveConfig) {
-            return false;
+            IHandler receiver = (IHandler)TypeCreator.CreateInstance(receiveConfig.HandlerType);
+            IEncoder decoder = (IEncoder)TypeCreator.CreateInstance(receiveConfig.VersionType);
+            Message received = null;
+            List<byte[]> values = receiver.Receive(receiveConfig, ref received);
+            if (values == null || values.Count == 0) {
+                return false;
+            }
+
+            Encoding receiveEncoding = Encoding.GetEncoding(receiveConfig.MessageEncoding);
+            foreach (byte[] value in values) {
+                Message message = received;
+                LogState logState = LogState.Received;
+                try {
+                    LogMessage(receiveConfig, null, logState, true, string.Empty);
+                    TransferMap transferMap = null;
+                    SendConfig sendConfig = null;
+                    decoder.Decode(value, receiveEncoding, ref message, ref receiveConfig, ref transferMap, ref sendConfig);
+                    LogMessage(receiveConfig, message, logState = LogState.Decoded, true, string.Empty);
+                    Log(receiveConfig, decoder, message, TransferState.Receive);
+
+                    message.ReceiveTime = DateTime.Now;
+                    if (receiveConfig.NodeType == (int)NodeType.Zone) {
+                        message.ZoneTime = message.ReceiveTime;
+                    }
+                    if (receiveConfig.NodeType == (int)NodeType.Share) {
+                        message.ShareTime = message.ReceiveTime;
+                    }
+                    // The fixed-width header fields are space-padded.
+                    string messageSender = Helper.ObjectToString(message.Sender).Trim();
+                    string messageReceiver = Helper.ObjectToString(message.Receiver).Trim();
+                    string applicationID = Helper.ObjectToString(message.ApplicationID).Trim();
+                    if (transferMap == null || Helper.IsStringEmpty(transferMap.ResourceID)) {
+                        transferMap = TransferAdapter.GetTransferMap(messageSender, messageReceiver, applicationID);
+                    }
+                    if (Helper.IsStringEmpty(transferMap.ResourceID)) {
+                        throw new AppException(string.Format(
+                            Define.NO_TRANSFER_MAP_FORMAT, messageSender, messageReceiver, applicationID));
+                    }
+                    LogMessage(receiveConfig, message, logState = LogState.Transfered, true, string.Empty);
+
+                    sendConfig = TransferAdapter.GetSendConfig(transferMap.SendConfigID);
+                    IEncoder encoder = (IEncoder)TypeCreator.CreateInstance(sendConfig.VersionType);
+                    byte[] encoded = encoder.Encode(
+                        message, Encoding.GetEncoding(sendConfig.MessageEncoding), ref receiveConfig, ref transferMap, ref sendConfig);
+                    LogMessage(receiveConfig, message, logState = LogState.Encoded, true, string.Empty);
+
+                    IHandler sender = (IHandler)TypeCreator.CreateInstance(sendConfig.HandlerType);
+                    sender.Send(sendConfig, new List<byte[]> { encoded }, message);
+                    LogMessage(receiveConfig, message, logState = LogState.Sent, true, string.Empty);
+                    Log(receiveConfig, encoder, message, TransferState.Send);
+                }
+                catch (Exception ex) {
+                    string error = Helper.GetErrorString(ex);
+                    LogException(receiveConfig, message == null ? string.Empty : message.MessageID,
+                        receiveEncoding.GetString(value), TransferState.Error, error);
+                    LogMessage(receiveConfig, message, logState, false, error);
+                }
+            }
+            return true;
         }
     }
 }
