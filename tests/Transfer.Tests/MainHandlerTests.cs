@@ -48,7 +48,6 @@ namespace Transfer.Tests
         private void Put(string name, byte[] value)
         {
             File.WriteAllBytes(Path.Combine(root, "QM1", "IN", name), value);
-            File.SetLastWriteTimeUtc(Path.Combine(root, "QM1", "IN", name), DateTime.UtcNow.AddSeconds(name[0]));
         }
 
         private static byte[] Szc200901(string version, string applicationID, string body)
