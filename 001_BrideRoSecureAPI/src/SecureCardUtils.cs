@@ -386,9 +386,7 @@ namespace BrideRo.SecureAPI
             {
                 uint signed = 0;
                 string result_buf = null;
-                // Reads through SpcGetCertNo, the same native call SpcGetCertNo above uses, so the
-                // value returned here is the certificate number that call yields.
-                signed = WSSPSecureAPI.SpcGetCertNo(out result_buf);
+                signed = WSSPSecureAPI.SpcGetEntID(out result_buf);
                 if (signed != 0)
                 {
                     LogTextUtils.Write(@"获取企业编号失败！错误代码：" + signed);

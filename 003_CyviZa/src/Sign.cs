@@ -118,7 +118,10 @@ namespace CyviZa
                 var s2 = arrstring[i].IndexOf("\"", arrstring[i].IndexOf("=", StringComparison.Ordinal) + 2, StringComparison.Ordinal);
                 var declaration = " xmlns:" + arrstring[i].Substring(0, s2 + 1);
                 // A signed document repeats its declarations on SignedInfo: each is taken once.
-                if (!result.Contains(declaration)) result = result + declaration;
+                if (!result.Contains(declaration))
+                {
+                    result = result + declaration;
+                }
             }
             return result;
         }

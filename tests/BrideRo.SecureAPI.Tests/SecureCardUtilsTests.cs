@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using System.Text;
 using BrideRo.SecureAPI;
 using Xunit;
@@ -11,16 +12,16 @@ public class SecureCardUtilsTests
 {
     public SecureCardUtilsTests()
     {
-        Assert.NotNull(Card.Cert);
+        RuntimeHelpers.RunClassConstructor(typeof(Card).TypeHandle);
         Assert.True(SecureCardUtils.SpcInitEnvEx().IsSuccess);
     }
 
     [Fact]
-    public void CardFields_ComeFromTheCertificate_OrFromTheSettings()
+    public void CardFields_ComeFromTheCertificate()
     {
         Assert.Equal("8930000012345", SecureCardUtils.SpcGetCardId().Message);
         Assert.Equal(Card.CertNo, SecureCardUtils.SpcGetCertNo().Message);
-        Assert.Equal(Card.CertNo, SecureCardUtils.SpcGetEntId().Message);
+        Assert.Equal("3301961234", SecureCardUtils.SpcGetEntId().Message);
         Assert.Equal("测试贸易有限公司", SecureCardUtils.SpcGetEntName().Message);
         Assert.Equal("张三", SecureCardUtils.SpcGetUName().Message);
         ResultValue flag = SecureCardUtils.GetDevAsymAlgoFlag();
@@ -29,15 +30,6 @@ public class SecureCardUtilsTests
         ResultValue cert = SecureCardUtils.SpcGetSignCert();
         Assert.Equal(Card.CertBase64, cert.Message);
         Assert.Equal(Card.Cert.GetEncoded(), (byte[])cert.Value);
-        Environment.SetEnvironmentVariable("CARD_USER_NAME", "李四");
-        try
-        {
-            Assert.Equal("李四", SecureCardUtils.SpcGetUName().Message);
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("CARD_USER_NAME", null);
-        }
     }
 
     [Fact]

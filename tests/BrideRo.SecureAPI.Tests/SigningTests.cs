@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Security.Cryptography.Xml;
 using System.Text;
 using System.Xml;
@@ -19,7 +20,8 @@ public class SigningTests
 {
     static SigningTests()
     {
-        Assert.NotNull(Card.Cert);
+        // Card's static constructor makes the card and sets the stand-ins' settings.
+        RuntimeHelpers.RunClassConstructor(typeof(Card).TypeHandle);
     }
 
     private static Dictionary<string, string> TwoMessages()
@@ -123,11 +125,15 @@ public class SigningTests
     }
 
     [Fact]
-    public void Sm2Utils_Sm2Sign_EnvelopsASignatureOverTheCanonicalDocument()
+    public void Sm2Utils_Sm2Sign_EnvelopsASignatureOverTheCanonicalDocument_AndReplacesAnOldOne()
     {
         Assert.True(SecureCardUtils.SpcInitEnvEx().IsSuccess);
         Assert.True(SecureCardUtils.SpcVerifyPin(Card.Pin).IsSuccess);
         Result result = Sm2Utils.Sm2Sign(Encoding.UTF8.GetBytes(Card.Xml));
+        Assert.Equal(0, result.code);
+        // Signing the signed message again replaces its signature.
+        Assert.True(SecureCardUtils.SpcVerifyPin(Card.Pin).IsSuccess);
+        result = Sm2Utils.Sm2Sign(result.data);
         Assert.Equal(0, result.code);
         XmlDocument signed = Card.Load(Encoding.UTF8.GetString(result.data));
         Assert.Equal(1, signed.GetElementsByTagName("Signature", Card.Ds).Count);

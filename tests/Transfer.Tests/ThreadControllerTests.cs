@@ -10,7 +10,7 @@ namespace Transfer.Tests
 {
     /// <summary>
     /// J13 (the start) and J18's ThreadController: runners are started, restarted by the check
-    /// when their thread ends, and ended by ThreadListEnd.
+    /// when their thread ends, and ended by ThreadListEnd; a sleeping runner is told apart.
     /// </summary>
     public class ThreadControllerTests
     {
@@ -54,6 +54,10 @@ namespace Transfer.Tests
             controller.TheadStart(runner);
             Thread first = runner.CurrentThread;
             Assert.True(WaitFor(() => runner.Runs > 0));
+            // Between turns the runner's thread sleeps; the thread running this test does not.
+            Assert.True(WaitFor(() => ThreadController.IsThreadSleepping(first)));
+            Assert.False(ThreadController.IsThreadSleepping(Thread.CurrentThread));
+            Assert.False(ThreadController.IsThreadSleepping(null));
 
             // A second start under the same name keeps the running one.
             Assert.Same(runner, controller.TheadStart(new CountingRunner { Name = runner.Name }));

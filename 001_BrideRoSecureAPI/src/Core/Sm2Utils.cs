@@ -130,7 +130,12 @@ namespace BrideRo.SecureAPI.Core
                 // the closing quote; this assumes the form ="...", with no spaces.
                 int index = arr[i].IndexOf("\"", arr[i].IndexOf("=", StringComparison.Ordinal) + 2, StringComparison.Ordinal);
 
-                prefix = prefix + @" " + @"xmlns:" + arr[i].Substring(0, index + 1);
+                string declaration = @" " + @"xmlns:" + arr[i].Substring(0, index + 1);
+                // A signed document repeats its declarations on SignedInfo: each is taken once.
+                if (!prefix.Contains(declaration))
+                {
+                    prefix = prefix + declaration;
+                }
             }
 
             return prefix;

@@ -32,7 +32,7 @@ namespace CommonUtility
 
         public static bool IsThreadSleepping(Thread thread)
         {
-            return (thread != null && (thread.ThreadState & ThreadState.WaitSleepJoin) == 0);
+            return (thread != null && (thread.ThreadState & ThreadState.WaitSleepJoin) != 0);
         }
 
         public ThreadRunner TheadStart(ThreadRunner runner)
