@@ -7,9 +7,8 @@
  *   CARD_KEY       its private key (PEM file, SM2 or RSA)             required by SpcInitEnvEx
  *   CARD_PIN       the card's PIN                                     required by SpcInitEnvEx
  *   CARD_ENV_CERT  the encryption certificate (default: CARD_CERT)
- *   CARD_ID, CARD_ENT_ID, CARD_ENT_NAME, CARD_USER_NAME, CARD_ENT_MODE
- *                  override the card fields that are otherwise read from the certificate's subject:
- *                  serialNumber, OU, O, CN and businessCategory
+ *   The card fields are read from the certificate's subject: serialNumber, OU, O, CN and
+ *   businessCategory.
  *   CARD_ATTACH_INFO  the card's attached information (text)
  * Signatures are SM3withSM2 (ID 1234567812345678) for an SM2 key, SHA1withRSA for an RSA key. As on
  * the card, a signature or decryption needs a PIN check just before it. Names are given out in GBK.
@@ -141,14 +140,11 @@ static unsigned int put_gbk(unsigned char *out, unsigned int *out_len, const cha
     return ret;
 }
 
-/* A card field: the setting if given, else the certificate subject's entry. */
-static unsigned int put_field(unsigned char *out, unsigned int *out_len, const char *setting, int nid)
+/* A card field: the certificate subject's entry. */
+static unsigned int put_field(unsigned char *out, unsigned int *out_len, int nid)
 {
     if (!inited)
         return SPC_ERR_NOT_INIT;
-    const char *value = getenv(setting);
-    if (value != NULL && *value)
-        return put_gbk(out, out_len, value);
     X509_NAME *subject = X509_get_subject_name(card_cert);
     int index = X509_NAME_get_index_by_NID(subject, nid, -1);
     unsigned char *utf8 = NULL;
@@ -275,17 +271,17 @@ unsigned int SpcVerifyPIN(const unsigned char *pin, unsigned int pin_len)
 
 unsigned int SpcGetCardID(unsigned char *out, unsigned int *out_len)
 {
-    return put_field(out, out_len, "CARD_ID", NID_serialNumber);
+    return put_field(out, out_len, NID_serialNumber);
 }
 
 unsigned int SpcGetEntName(unsigned char *out, unsigned int *out_len)
 {
-    return put_field(out, out_len, "CARD_ENT_NAME", NID_organizationName);
+    return put_field(out, out_len, NID_organizationName);
 }
 
 unsigned int SpcGetUName(unsigned char *out, unsigned int *out_len)
 {
-    return put_field(out, out_len, "CARD_USER_NAME", NID_commonName);
+    return put_field(out, out_len, NID_commonName);
 }
 
 /* The signing certificate's serial number, in hex. */
@@ -416,12 +412,12 @@ unsigned int SpcGetCardUserInfo(unsigned char *out, unsigned int *out_len)
 
 unsigned int SpcGetEntID(unsigned char *out, unsigned int *out_len)
 {
-    return put_field(out, out_len, "CARD_ENT_ID", NID_organizationalUnitName);
+    return put_field(out, out_len, NID_organizationalUnitName);
 }
 
 unsigned int SpcGetEntMode(unsigned char *out, unsigned int *out_len)
 {
-    return put_field(out, out_len, "CARD_ENT_MODE", NID_businessCategory);
+    return put_field(out, out_len, NID_businessCategory);
 }
 
 /* The encryption certificate, DER. */

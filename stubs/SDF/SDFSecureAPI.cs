@@ -17,7 +17,6 @@ namespace BrideRo.SecureAPI
     public unsafe class SDFSecureAPI
     {
         public const int SDR_OK = 0;
-        public const int SDR_UNKNOWERR = 0x01000001;
         public const int SDR_OPENDEVICE = 0x01000005;
         public const int SDR_OPENSESSION = 0x01000006;
         public const int SDR_KEYNOTEXIST = 0x01000008;

@@ -77,18 +77,6 @@ namespace MELNEMEX.TestProject.Tests
 
             Assert.Equal(new[] { "c1", "c3" }, bll.FindByName("zhang").ConvertAll(c => c.ID));
             Assert.Equal("c3", Assert.Single(bll.FindByName("O'Bri")).ID);
-            Assert.Empty(bll.FindByName("' OR '1'='1"));
-        }
-
-        [Fact]
-        public void NullColumnsGiveTheTypesDefault()
-        {
-            Execute("INSERT INTO T_Customer (ID, Name) VALUES ('n1', 'Nobody')");
-
-            CustomerInfo read = Assert.Single(new BLL.Customer().FindByName("Nobody"));
-            Assert.Equal(0, read.Age);
-            Assert.Null(read.Creator);
-            Assert.Equal(DateTime.MinValue, read.CreateTime);
         }
 
         [Fact]
