@@ -4,8 +4,9 @@
 // application: a queue manager is a folder, a queue is a folder inside it, and each message is one
 // file in the queue's folder, taken oldest first (by write time, then by name). Files whose names
 // start with '.' are not messages. Under syncpoint, got messages leave the queue and put ones appear
-// only at Commit; Backout, and Disconnect without Commit, undo both. The remote form's host, port,
-// channel and CCSID are taken and never dialled: every queue manager is a local folder.
+// only at Commit, or at Disconnect, which commits what is pending; Backout undoes both. The remote
+// form's host, port, channel and CCSID are taken and never dialled: every queue manager is a local
+// folder.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -180,7 +181,7 @@ namespace IBM.WMQ
 
         public void Disconnect()
         {
-            Backout();
+            Commit();
         }
 
         internal void Got(string movedFile, string queueFolder)

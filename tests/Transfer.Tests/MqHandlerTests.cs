@@ -45,6 +45,24 @@ namespace Transfer.Tests
             Assert.Null(handler.Receive(new ReceiveConfig { Uri = uri }, ref message));
         }
 
+        [Fact]
+        public void MessagesReadBeforeTheQueueRunsDryAreDeliveredOnce()
+        {
+            Message message = new Message();
+            handler.Send(new SendConfig { Uri = "QM1@IN" },
+                new List<byte[]> { Encoding.UTF8.GetBytes("one"), Encoding.UTF8.GetBytes("two") }, message);
+            // A file of the same name set aside makes the get of "two" fail as if another reader
+            // had taken it after the depth was read: the get finds no message (2033).
+            string queue = Path.Combine(root, "QM1", "IN");
+            string two = Directory.GetFiles(queue).OrderBy(f => f, StringComparer.Ordinal).Last();
+            File.WriteAllText(Path.Combine(queue, ".uow", Path.GetFileName(two)), "");
+
+            List<byte[]> received = handler.Receive(new ReceiveConfig { Uri = "QM1@IN" }, ref message);
+
+            Assert.Equal("one", Encoding.UTF8.GetString(Assert.Single(received)));
+            Assert.Equal(new[] { two }, Directory.GetFiles(queue));
+        }
+
         [Theory]
         [InlineData("QM1")]
         [InlineData("QM1@NOQUEUE")]
