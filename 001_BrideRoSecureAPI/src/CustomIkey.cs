@@ -67,16 +67,15 @@ namespace BrideRo.SecureAPI
                     } );
                 }
                 
-                // This cleanup runs only on the normal path; when an exception jumps to the catch,
-                // the environment is not cleared.
                 SecureCardUtils.SpcClearEnv( );
 
                 return fileInfos;
             }
             catch
             {
-                // Any exception discards the records already built and returns null, not a partial
-                // list.
+                // Any exception clears the environment, discards the records already built and
+                // returns null, not a partial list.
+                SecureCardUtils.SpcClearEnv( );
                 return null;
             }
         }

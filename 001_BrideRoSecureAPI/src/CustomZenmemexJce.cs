@@ -29,17 +29,16 @@ namespace BrideRo.SecureAPI
             // Items that fail to sign or encode are left out, so the list can be shorter than
             // xmlList, or empty when xmlList is empty.
             List<CertFileInfo> fileInfos = new List<CertFileInfo>( );
+            void* hDevice = null; void* hSession = null;
             try
             {
                 string SenderId = sendid;
                 int KeyID = keyindex;
 
-                void* hDevice; void* hSession;
                 // Open order is device then session; closing below runs in the reverse order.
                 if (!SecureSDFUtils.SpcOpenDevice( &hDevice ).IsSuccess) return null;
-                // If the session fails to open, null is returned without closing the device that
-                // was just opened.
-                if (!SecureSDFUtils.SpcOpenSession( hDevice, &hSession ).IsSuccess) return null;
+                // If the session fails to open, the device just opened is closed and null returned.
+                if (!SecureSDFUtils.SpcOpenSession( hDevice, &hSession ).IsSuccess) { SecureSDFUtils.SpcCloseDevice( hDevice ); return null; }
 
                 foreach (var item in xmlList)
                 {
@@ -74,8 +73,6 @@ namespace BrideRo.SecureAPI
                     } );
                 }
 
-                // The session and device are closed only on the normal path; an exception skips
-                // straight to the catch with both still open.
                 SecureSDFUtils.SpcCloseSession( hSession );
                 SecureSDFUtils.SpcCloseDevice( hDevice );
 
@@ -83,8 +80,10 @@ namespace BrideRo.SecureAPI
             }
             catch
             {
-                // Any exception returns null and drops the records already built for earlier
-                // items.
+                // Any exception closes the session and device, returns null and drops the records
+                // already built for earlier items.
+                if (hSession != null) SecureSDFUtils.SpcCloseSession( hSession );
+                if (hDevice != null) SecureSDFUtils.SpcCloseDevice( hDevice );
                 return null;
             }
         }

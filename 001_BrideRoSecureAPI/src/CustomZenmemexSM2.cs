@@ -26,12 +26,13 @@ namespace BrideRo.SecureAPI
         /// <returns>返回签名后的结果内容信息列表，正常签名的时候返回值为<returns/>对象列表，否则返回<c>null</c></returns>
         public static List<CertFileInfo> DxpMsgSignForXmlPem(Dictionary<string, string> xmlList, int keyindex, string certPath, string sendid, string receiverId, string msgType )
         {
+            TORVOVIO Swhsm = null;
             try
             {
                 // Only items that both sign and PEM-encode successfully are added, so the list may
                 // be shorter than xmlList.
                 List<CertFileInfo> fileInfos = new List<CertFileInfo>( );
-                TORVOVIO Swhsm = new TORVOVIO( );
+                Swhsm = new TORVOVIO( );
                 SignSm2 swSign = new SignSm2( Swhsm );
                 // The device is opened before the result code is checked, so the check below
                 // refers to this call.
@@ -47,7 +48,7 @@ namespace BrideRo.SecureAPI
                     string no = GetNo( SenderId );           // 合作通知书编号
                     byte[] SourseBytes = Encoding.UTF8.GetBytes( item.Value );
                     // The certificate file is read again and Base64-encoded for each item; a
-                    // missing file throws and ends the whole batch as null.
+                    // missing file throws, closes the device and ends the whole batch as null.
                     string bs64Cert = Convert.ToBase64String( File.ReadAllBytes( certPath ) );
                     result = swSign.Sm2Sign( SourseBytes, bs64Cert, KeyID );
                     // A nonzero code skips only this item.
@@ -75,13 +76,13 @@ namespace BrideRo.SecureAPI
                         ReceiverId = receiverId, 
                         MsgType = msgType } );
                 }
-                // The device is closed only when the loop finishes without throwing.
                 Swhsm.CloseDevice( );
                 return fileInfos;
             }
             catch
             {
-                // An exception discards all records built so far and returns null.
+                // An exception closes the device, discards all records built so far and returns null.
+                if (Swhsm != null) Swhsm.CloseDevice( );
                 return null;
             }
         }

@@ -23,11 +23,9 @@ namespace BrideRo.SecureAPI
                 int signed = SDFSecureAPI.OpenDevice(phDeviceHandle);
                 if (signed != 0)
                 {
-                    // The device API returns a signed int. Convert.ToUInt32 throws on a negative
-                    // status, and the catch below then reports the generic internal error with
-                    // Code 0 instead of the status. This pattern repeats in every wrapper in this
-                    // class.
-                    return new ResultValue { IsSuccess = false, Code = Convert.ToUInt32(signed), Message = "打开密码机失败！" };
+                    // The device API returns a signed int; its bits are kept in Code, so a negative
+                    // status reaches the caller too. Every wrapper in this class does the same.
+                    return new ResultValue { IsSuccess = false, Code = unchecked((uint)signed), Message = "打开密码机失败！" };
                 }
                 result.IsSuccess = true;
                 result.Message = "初始化加密机成功";
@@ -50,7 +48,7 @@ namespace BrideRo.SecureAPI
                 int signed = SDFSecureAPI.CloseDevice(phDeviceHandle);
                 if (signed != 0)
                 {
-                    return new ResultValue { IsSuccess = false, Code = Convert.ToUInt32(signed), Message = "关闭密码机失败！" };
+                    return new ResultValue { IsSuccess = false, Code = unchecked((uint)signed), Message = "关闭密码机失败！" };
                 }
                 result.IsSuccess = true;
                 result.Message = "关闭加密机成功";
@@ -77,7 +75,7 @@ namespace BrideRo.SecureAPI
                 int signed = SDFSecureAPI.OpenSession(phDeviceHandle, phSessionHandle);
                 if (signed != 0)
                 {
-                    return new ResultValue { IsSuccess = false, Code = Convert.ToUInt32(signed), Message = "与密码机建立会话失败！" };
+                    return new ResultValue { IsSuccess = false, Code = unchecked((uint)signed), Message = "与密码机建立会话失败！" };
                 }
                 result.IsSuccess = true;
                 result.Message = "与密码机建立会话成功！";
@@ -102,7 +100,7 @@ namespace BrideRo.SecureAPI
                 int signed = SDFSecureAPI.CloseSession(phSessionHandle);
                 if (signed != 0)
                 {
-                    return new ResultValue { IsSuccess = false, Code = Convert.ToUInt32(signed), Message = "关闭会话失败！" };
+                    return new ResultValue { IsSuccess = false, Code = unchecked((uint)signed), Message = "关闭会话失败！" };
                 }
                 result.IsSuccess = true;
                 result.Message = "关闭会话成功！";
@@ -196,7 +194,7 @@ namespace BrideRo.SecureAPI
                 signed = SDFSecureAPI.SpcSHA1Digest(phSessionHandle,Encoding.UTF8.GetBytes(inData), out buf);
                 if (signed != 0)
                 {
-                    return new ResultValue { IsSuccess = false, Code = Convert.ToUInt32(signed), Message = "获取文件的SHA值失败！" };
+                    return new ResultValue { IsSuccess = false, Code = unchecked((uint)signed), Message = "获取文件的SHA值失败！" };
                 }
                 result.IsSuccess = true;
                 result.Message = buf;
@@ -235,7 +233,7 @@ namespace BrideRo.SecureAPI
 
                 if (signed != 0)
                 {
-                    return new ResultValue { IsSuccess = false, Code = Convert.ToUInt32(signed), Message = "加签失败！" };
+                    return new ResultValue { IsSuccess = false, Code = unchecked((uint)signed), Message = "加签失败！" };
                 }
                 result.IsSuccess = true;
                 result.Message = buf;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.CompilerServices;
+using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography.Xml;
 using System.Text;
 using System.Xml;
@@ -9,6 +10,12 @@ using BrideRo.SecureAPI;
 using BrideRo.SecureAPI.Core;
 using BrideRo.SecureAPI.SignatureCert;
 using BrideRo.SecureAPI.W3C;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Generators;
+using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.OpenSsl;
+using Org.BouncyCastle.Security;
+using Org.BouncyCastle.X509;
 using Xunit;
 
 /// <summary>
@@ -52,21 +59,34 @@ public class SigningTests
         return messages;
     }
 
-    private static void AssertSigned(XmlDocument message, string digest)
+    /// <summary>
+    /// Checks a message as a verifier does: the digest named in SignedInfo over the canonical
+    /// message without its signature, and the signature over SignedInfo canonicalized in place.
+    /// </summary>
+    private static void AssertSigned(XmlDocument message, string digestAlgorithm)
     {
         Assert.Equal(1, message.GetElementsByTagName("Signature", Card.Ds).Count);
-        Assert.Equal(digest, Card.Text(message, "DigestValue"));
+        var signedInfo = (XmlElement)message.GetElementsByTagName("SignedInfo", Card.Ds)[0];
+        Assert.EndsWith(digestAlgorithm == "SM3" ? "#sm3" : "#sha1", ((XmlElement)signedInfo.GetElementsByTagName("DigestMethod", Card.Ds)[0]).GetAttribute("Algorithm"));
+        XmlDocument unsigned = Card.Load(message.OuterXml);
+        unsigned.DocumentElement.RemoveChild(unsigned.GetElementsByTagName("Signature", Card.Ds)[0]);
+        Assert.Equal(Card.Digest(digestAlgorithm, Canonical(unsigned)), Card.Text(message, "DigestValue"));
         Assert.Equal(Card.CertNo, Card.Text(message, "KeyName"));
         Assert.Equal(Card.CertBase64, Card.Text(message, "X509Certificate"));
-        byte[] signedInfo = Encoding.UTF8.GetBytes(SignatureCert.CreatSignedInfoXml(digest));
-        Assert.True(Card.Verifies(signedInfo, Card.Text(message, "SignatureValue")));
+        XmlDocument inPlace = Card.Load(signedInfo.OuterXml);
+        foreach (XmlAttribute attribute in message.DocumentElement.Attributes)
+        {
+            if (attribute.Prefix == "xmlns" || attribute.Name == "xmlns")
+                inPlace.DocumentElement.SetAttribute(attribute.Name, attribute.Value);
+        }
+        Assert.True(Card.Verifies(Encoding.UTF8.GetBytes(Canonical(inPlace)), Card.Text(message, "SignatureValue")));
     }
 
     [Fact]
     public void CustomIkey_SignsEachMessageOnTheCard_AndWrapsItInAnEnvelope()
     {
         List<XmlDocument> messages = Envelopes(CustomIkey.DxpMsgSignForXmlPem(TwoMessages(), Card.Pin, "SENDER01", "RECEIVER", "CEB311Message"));
-        AssertSigned(messages[0], Card.Digest("SM3", Card.Xml));
+        AssertSigned(messages[0], "SM3");
         Assert.Contains("A2", messages[1].OuterXml);
     }
 
@@ -91,7 +111,7 @@ public class SigningTests
     public void CustomZenmemexJce_SignsThroughTheSdfDevice()
     {
         List<XmlDocument> messages = Envelopes(CustomZenmemexJce.DxpMsgSignForXmlPem(TwoMessages(), 1, Card.CertFile, "SENDER01", "RECEIVER", "CEB311Message"));
-        AssertSigned(messages[0], Card.Digest("SHA-1", Card.Xml));
+        AssertSigned(messages[0], "SHA-1");
         // A key index the device does not hold signs nothing.
         Assert.Empty(CustomZenmemexJce.DxpMsgSignForXmlPem(TwoMessages(), 7, Card.CertFile, "SENDER01", "RECEIVER", "CEB311Message"));
     }
@@ -115,13 +135,51 @@ public class SigningTests
     }
 
     [Fact]
-    public void SignatureCert_DoSignAndDoRSASign_SignOneMessageOnTheCard()
+    public void SignatureCert_DoSign_SignsOneMessageOnTheCard()
     {
         Assert.True(SecureCardUtils.SpcInitEnvEx().IsSuccess);
-        AssertSigned(Card.Load(SignatureCert.DoSign(Card.Xml, Card.Pin)), Card.Digest("SM3", Card.Xml));
-        AssertSigned(Card.Load(SignatureCert.DoRSASign(Card.Xml, Card.Pin)), Card.Digest("SHA-1", Card.Xml));
+        AssertSigned(Card.Load(SignatureCert.DoSign(Card.Xml, Card.Pin)), "SM3");
         Assert.Equal(string.Empty, SignatureCert.DoSign(Card.Xml, "000000"));
         Assert.Equal(string.Empty, SignatureCert.DoSign("<not xml", Card.Pin));
+    }
+
+    [Fact]
+    public void SignatureCert_DoRSASign_SignsAsRsaSha1OnAnRsaCard()
+    {
+        var gen = new RsaKeyPairGenerator();
+        gen.Init(new KeyGenerationParameters(new SecureRandom(), 1024));
+        AsymmetricCipherKeyPair pair = gen.GenerateKeyPair();
+        using (var writer = new StreamWriter(Path.Combine(Card.Dir, "rsa.key")))
+        {
+            new PemWriter(writer).WriteObject(pair.Private);
+        }
+        var certGen = new X509V3CertificateGenerator();
+        certGen.SetSerialNumber(Org.BouncyCastle.Math.BigInteger.One);
+        certGen.SetIssuerDN(new Org.BouncyCastle.Asn1.X509.X509Name("CN=RSA"));
+        certGen.SetSubjectDN(new Org.BouncyCastle.Asn1.X509.X509Name("CN=RSA"));
+        certGen.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+        certGen.SetNotAfter(DateTime.UtcNow.AddDays(1));
+        certGen.SetPublicKey(pair.Public);
+        byte[] der = certGen.Generate(new Asn1SignatureFactory("SHA1WITHRSA", pair.Private)).GetEncoded();
+        File.WriteAllBytes(Path.Combine(Card.Dir, "rsa.cer"), der);
+        string key = Environment.GetEnvironmentVariable("CARD_KEY"), cert = Environment.GetEnvironmentVariable("CARD_CERT");
+        Environment.SetEnvironmentVariable("CARD_KEY", Path.Combine(Card.Dir, "rsa.key"));
+        Environment.SetEnvironmentVariable("CARD_CERT", Path.Combine(Card.Dir, "rsa.cer"));
+        try
+        {
+            SecureCardUtils.SpcClearEnv();
+            Assert.True(SecureCardUtils.SpcInitEnvEx().IsSuccess);
+            XmlDocument signed = Card.Load(SignatureCert.DoRSASign(Card.Xml, Card.Pin));
+            var signedXml = new SignedXml(signed);
+            signedXml.LoadXml((XmlElement)signed.GetElementsByTagName("Signature", Card.Ds)[0]);
+            Assert.True(signedXml.CheckSignature(new X509Certificate2(der).PublicKey.Key));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("CARD_KEY", key);
+            Environment.SetEnvironmentVariable("CARD_CERT", cert);
+            SecureCardUtils.SpcClearEnv();
+        }
     }
 
     [Fact]
@@ -140,11 +198,15 @@ public class SigningTests
 
         var unsigned = new XmlDocument();
         unsigned.LoadXml(Card.Xml);
-        Assert.Equal(Card.Digest("SHA-1", Canonical(unsigned)), Card.Text(signed, "DigestValue"));
+        Assert.Equal(Card.Digest("SM3", Canonical(unsigned)), Card.Text(signed, "DigestValue"));
         Assert.Equal(Card.CertNo, Card.Text(signed, "KeyName"));
         Assert.Equal(Card.CertBase64, Card.Text(signed, "X509Certificate"));
         string signedInfo = Canonical(Card.Load(signed.GetElementsByTagName("SignedInfo", Card.Ds)[0].OuterXml));
         Assert.True(Card.Verifies(Encoding.UTF8.GetBytes(signedInfo), Card.Text(signed, "SignatureValue")));
+
+        // A card that cannot sign (wrong PIN) signs nothing.
+        Assert.False(SecureCardUtils.SpcVerifyPin("000000").IsSuccess);
+        Assert.NotEqual(0, Sm2Utils.Sm2Sign(Encoding.UTF8.GetBytes(Card.Xml)).code);
     }
 
     private static string Canonical(XmlDocument doc)

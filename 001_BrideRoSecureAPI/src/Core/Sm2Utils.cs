@@ -42,9 +42,9 @@ namespace BrideRo.SecureAPI.Core
             // An old signature must be removed first, or it would be part of the digested content.
             DeleteExistSignNode(doc);
 
-            // Namespace prefixes are read from the raw text, so the SignedInfo written by hand
-            // declares the same namespaces the message does.
-            var nameSpacePrefix = GetNameSpacePrefix(xml);
+            // Namespace prefixes are read from the root's start tag, so the SignedInfo written by
+            // hand declares the namespaces in scope where the Signature is appended.
+            var nameSpacePrefix = GetNameSpacePrefix(doc.DocumentElement.CloneNode(false).OuterXml);
             //获取签名信息str
             string signedInfo = "";
             Result result = GetSignInfo(doc, nameSpacePrefix);
@@ -56,11 +56,13 @@ namespace BrideRo.SecureAPI.Core
             signedInfo = result.msg;
 
             //获取签名节点
-            string certNo = SecureCardUtils.SpcGetCertNo().Message;
-            // Card failures are not checked here; an empty message text ends up in the block as
-            // is.
-            string cert = SecureCardUtils.SpcGetSignCert().Message;
-            result = GetSignatureNode(doc, signedInfo, certNo, cert);
+            ResultValue certNo = SecureCardUtils.SpcGetCertNo();
+            ResultValue cert = SecureCardUtils.SpcGetSignCert();
+            if (!certNo.IsSuccess || !cert.IsSuccess)
+            {
+                return new Result(-1, certNo.IsSuccess ? cert.Message : certNo.Message, null);
+            }
+            result = GetSignatureNode(doc, signedInfo, certNo.Message, cert.Message);
             if (result.code != 0)
             {
                 return result;
@@ -127,7 +129,7 @@ namespace BrideRo.SecureAPI.Core
                 }
 
                 // The search begins two characters after '=' to skip the opening quote and reach
-                // the closing quote; this assumes the form ="...", with no spaces.
+                // the closing quote; the root's OuterXml writes each declaration as ="...".
                 int index = arr[i].IndexOf("\"", arr[i].IndexOf("=", StringComparison.Ordinal) + 2, StringComparison.Ordinal);
 
                 string declaration = @" " + @"xmlns:" + arr[i].Substring(0, index + 1);
@@ -165,8 +167,13 @@ namespace BrideRo.SecureAPI.Core
             byte[] element1 = null;
 
             Result ret = null;
-            // The digest value is taken without checking whether the digest call succeeded.
-            ret = GetSignedInfoStr(SecureCardUtils.SpcSha1Digest(input).Message, prefix);
+            // The SM3 digest that the DigestMethod in SignedInfo names.
+            ResultValue digest = SecureCardUtils.GetSM3Digest(input);
+            if (!digest.IsSuccess)
+            {
+                return new Result(-1, digest.Message, null);
+            }
+            ret = GetSignedInfoStr(digest.Message, prefix);
             if (ret.code != 0)
             {
                 return ret;
@@ -202,7 +209,12 @@ namespace BrideRo.SecureAPI.Core
             string signedvalue = "";
 
             //计算签名值
-            signedvalue = SecureCardUtils.SpcSignData(infoc14N).Message;
+            ResultValue signed = SecureCardUtils.SpcSignData(infoc14N);
+            if (!signed.IsSuccess)
+            {
+                return new Result(-1, signed.Message, null);
+            }
+            signedvalue = signed.Message;
 
             string signatureText = "";
             Result ret = null;

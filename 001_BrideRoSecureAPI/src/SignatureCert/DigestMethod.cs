@@ -4,6 +4,8 @@ namespace BrideRo.SecureAPI.SignatureCert
 {
     public class DigestMethod
     {
+        public const string Sha1 = "http://www.w3.org/2000/09/xmldsig#sha1";
+
         public DigestMethod()
         {
             // SM3 digest identifier, shared by the hand-built and serialized SignedInfo.

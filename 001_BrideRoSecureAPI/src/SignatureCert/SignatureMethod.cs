@@ -5,6 +5,8 @@ namespace BrideRo.SecureAPI.SignatureCert
     [XmlRoot(IsNullable = false)]
     public class SignatureMethod
     {
+        public const string RsaSha1 = "http://www.w3.org/2000/09/xmldsig#rsa-sha1";
+
         public SignatureMethod()
         {
             // SM2 with SM3 signature identifier.

@@ -18,6 +18,16 @@ namespace BrideRo.SecureAPI.SignatureCert
             Reference = new Reference();
         }
 
+        /// <summary>
+        /// Names the given digest and signature methods where they are not null, in place of the
+        /// SM3 and SM2-SM3 defaults.
+        /// </summary>
+        public SignedInfo(string digestMethod, string signatureMethod) : this()
+        {
+            if (digestMethod != null) Reference.DigestMethod.Algorithm = digestMethod;
+            if (signatureMethod != null) SignatureMethod.Algorithm = signatureMethod;
+        }
+
         public CanonicalizationMethod CanonicalizationMethod { get; set; }
 
         public SignatureMethod SignatureMethod { get; set; }

@@ -39,9 +39,9 @@ namespace BrideRo.SecureAPI.W3C
                 //加载证书
                 if (!SecureCardUtils.SpcVerifyPin(password).IsSuccess) return string.Empty;
 
-                // The digest is taken over the raw input string, so the input must already be in
-                // the form the verifier will digest.
-                ResultValue digestText = SecureCardUtils.SpcSha1Digest(xml);
+                // The digest is taken over the canonical input, the form the verifier digests once
+                // the enveloped signature is removed from the output.
+                ResultValue digestText = SecureCardUtils.SpcSha1Digest(XmlDsigExcC14NTransformUtils.XmlC14NTransform(xml));
 
                 //获得数字签名
                 if (!digestText.IsSuccess)
@@ -49,7 +49,7 @@ namespace BrideRo.SecureAPI.W3C
 
                 // The card signs the canonical SignedInfo text that carries the digest, not the
                 // message itself.
-                ResultValue signedData = SecureCardUtils.SpcSignData(CreatSignedInfoXml(digestText.Message));
+                ResultValue signedData = SecureCardUtils.SpcSignData(CreatSignedInfoXml(digestText.Message, DigestMethod.Sha1, SignatureMethod.RsaSha1));
                 if (!signedData.IsSuccess)
                     return string.Empty;
 
@@ -60,16 +60,16 @@ namespace BrideRo.SecureAPI.W3C
                 // block omit X509Data.
                 ResultValue x509Text = SecureCardUtils.SpcGetSignCert();
                 //创建签名节点
-                string signature = new SignatureXMLByW3C(digestText.Message, signedData.Message, certNo.Message, x509Text.Message).CreatSignatureXml();
+                string signature = new SignatureXMLByW3C(digestText.Message, signedData.Message, certNo.Message, x509Text.Message, DigestMethod.Sha1, SignatureMethod.RsaSha1).CreatSignatureXml();
                 //获取签名前的报文
-                int insertIndex = xml.IndexOf("</" + rootNodeName + ">", StringComparison.Ordinal);
+                int insertIndex = xml.LastIndexOf("</" + rootNodeName + ">", StringComparison.Ordinal);
                 // If the closing tag is not found, IndexOf gives -1 and Substring throws, which
                 // ends in the catch and an empty result.
                 string beforStr = xml.Substring(0, insertIndex);
                 //合并签名串
                 string signedXml = beforStr + signature + "</" + rootNodeName + ">";
                 // Canonicalization runs after the splice, so the signature block and the message
-                // come out in one consistent form.
+                // come out in the form the digest was taken over.
                 return XmlDsigExcC14NTransformUtils.XmlC14NTransform(signedXml);
             }
             catch (Exception ex)
@@ -102,8 +102,8 @@ namespace BrideRo.SecureAPI.W3C
                 //加载证书
                 if (!SecureCardUtils.SpcVerifyPin(password).IsSuccess) return string.Empty;
 
-                // Same flow as DoRSASign but with an SM3 digest of the raw input.
-                ResultValue digestText = SecureCardUtils.GetSM3Digest(xml);
+                // Same flow as DoRSASign but with an SM3 digest of the canonical input.
+                ResultValue digestText = SecureCardUtils.GetSM3Digest(XmlDsigExcC14NTransformUtils.XmlC14NTransform(xml));
 
                 //获得数字签名
                 if (!digestText.IsSuccess)
@@ -120,7 +120,7 @@ namespace BrideRo.SecureAPI.W3C
                 //创建签名节点
                 string signature = new SignatureXMLByW3C(digestText.Message, signedData.Message, certNo.Message, x509Text.Message).CreatSignatureXml();
                 //获取签名前的报文
-                int insertIndex = xml.IndexOf("</" + rootNodeName + ">", StringComparison.Ordinal);
+                int insertIndex = xml.LastIndexOf("</" + rootNodeName + ">", StringComparison.Ordinal);
                 string beforStr = xml.Substring(0, insertIndex);
                 //合并签名串
                 string signedXml = beforStr + signature + "</" + rootNodeName + ">";
@@ -137,10 +137,10 @@ namespace BrideRo.SecureAPI.W3C
         /// The ceb and xsi prefixes are declared so the SignedInfo text that gets signed carries
         /// the same namespace context as when it sits inside the message.
         /// </summary>
-        public static string CreatSignedInfoXml(string digestValue)
+        public static string CreatSignedInfoXml(string digestValue, string digestMethod = null, string signatureMethod = null)
         {
             //创建签名XML节点
-            var signedInfo = new SignedInfo { Reference = { DigestValue = digestValue } };
+            var signedInfo = new SignedInfo(digestMethod, signatureMethod) { Reference = { DigestValue = digestValue } };
             //去除类型/命名空间/标准xml版本
             var ns = new XmlSerializerNamespaces();
             ns.Add("ds", "http://www.w3.org/2000/09/xmldsig#");

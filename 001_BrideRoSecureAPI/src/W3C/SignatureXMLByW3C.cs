@@ -16,17 +16,25 @@ namespace BrideRo.SecureAPI.W3C
         private string _signatureValue;
         private string _keyName;
         private string _x509Certificate;
+        private string _digestMethod;
+        private string _signatureMethod;
 
         public SignatureXMLByW3C()
         {
         }
 
-        public SignatureXMLByW3C(string digestValue, string signatureValue, string keyName, string x509Certificate)
+        /// <summary>
+        /// The digest and signature methods name those of SignedInfo; null keeps the SM3 and
+        /// SM2-SM3 defaults.
+        /// </summary>
+        public SignatureXMLByW3C(string digestValue, string signatureValue, string keyName, string x509Certificate, string digestMethod = null, string signatureMethod = null)
         {
             _digestValue = digestValue;
             _signatureValue = signatureValue;
             _keyName = keyName;
             _x509Certificate = x509Certificate;
+            _digestMethod = digestMethod;
+            _signatureMethod = signatureMethod;
         }
 
         public string CreatSignatureXml()
@@ -35,7 +43,7 @@ namespace BrideRo.SecureAPI.W3C
             var signature = new Signature
                                 { SignedInfo = new SignedInfo() };
             //创建signedInfo节点
-            var signedInfo = new SignedInfo
+            var signedInfo = new SignedInfo(_digestMethod, _signatureMethod)
                                  { Reference = { DigestValue = _digestValue } };
             signature.SignedInfo = signedInfo;
             signature.SignatureValue = _signatureValue;

@@ -31,7 +31,7 @@ namespace BrideRo.SecureAPI.W3C
                 // Loading the certificate comes first, so a bad path throws before any device call
                 // and ends as an empty result.
                 var signCert = new X509Certificate(certPath);
-                ResultValue digestText = SecureSDFUtils.SpcSha1Digest(phSessionHandle, xml);
+                ResultValue digestText = SecureSDFUtils.SpcSha1Digest(phSessionHandle, XmlDsigExcC14NTransformUtils.XmlC14NTransform(xml));
                 // Signing runs before the digest result is checked, so a failed digest still
                 // reaches the device call; the checks below reject either failure.
                 ResultValue signedData = SecureSDFUtils.SpcSignData(phSessionHandle, keyindex, CreatSignedInfoXml(digestText.Message));
@@ -47,9 +47,9 @@ namespace BrideRo.SecureAPI.W3C
                 // Its success flag is not checked; empty text leaves X509Data out of the block.
                 ResultValue x509Text = SecureSDFUtils.SpcGetSignCert(signCert);
                 //创建签名节点
-                string signature = new SignatureXMLByW3C(digestText.Message, signedData.Message, certNo.Message, x509Text.Message).CreatSignatureXml();
+                string signature = new SignatureXMLByW3C(digestText.Message, signedData.Message, certNo.Message, x509Text.Message, DigestMethod.Sha1).CreatSignatureXml();
                 //获取签名前的报文
-                int insertIndex = xml.IndexOf("</" + rootNodeName + ">", StringComparison.Ordinal);
+                int insertIndex = xml.LastIndexOf("</" + rootNodeName + ">", StringComparison.Ordinal);
                 string beforStr = xml.Substring(0, insertIndex);
                 //合并签名串
                 string signedXml = beforStr + signature + "</" + rootNodeName + ">";
@@ -65,7 +65,8 @@ namespace BrideRo.SecureAPI.W3C
         public static string CreatSignedInfoXml(string digestValue)
         {
             //创建签名XML节点
-            var signedInfo = new SignedInfo { Reference = { DigestValue = digestValue } };
+            // The device's digest is SHA-1, so SignedInfo names it.
+            var signedInfo = new SignedInfo(DigestMethod.Sha1, null) { Reference = { DigestValue = digestValue } };
             //去除类型/命名空间/标准xml版本
             var ns = new System.Xml.Serialization.XmlSerializerNamespaces();
             ns.Add("ds", "http://www.w3.org/2000/09/xmldsig#");
