@@ -38,9 +38,9 @@ namespace CyviZa
             // the enveloped transform.
             DeleteExistSignNode(doc);
 
-            // Taken from the raw text, not the DOM, so it reflects the namespace declarations as
-            // written, including any on a removed Signature element.
-            string nsPrefix = GetNameSpacePrefix(str);
+            // Taken from the root's start tag only: the Signature becomes the root's child, where a
+            // verifier sees just the root's declarations in scope.
+            string nsPrefix = GetNameSpacePrefix(doc.DocumentElement.CloneNode(false).OuterXml);
             string chinaportSignedInfoC14Nxmlstr = "";
             Result rt = GetSignInfo(doc, nsPrefix);
             if (rt.code != 0)

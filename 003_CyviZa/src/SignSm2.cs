@@ -37,9 +37,9 @@ namespace CyviZa
             // digest, matching the enveloped-signature transform a verifier applies.
             DeleteExistSignNode(doc);
 
-            // Parsed from the original text, so prefixes of a just-removed Signature element are
-            // still included.
-            string nsPrefix = GetNameSpacePrefix(str);
+            // Parsed from the root's start tag only, the declarations in scope where the Signature
+            // is appended.
+            string nsPrefix = GetNameSpacePrefix(doc.DocumentElement.CloneNode(false).OuterXml);
             string chinaportSignedInfoC14Nxmlstr = "";
             Result rt = GetSignInfo(doc, nsPrefix);
             if (rt.code != 0)

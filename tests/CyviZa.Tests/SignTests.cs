@@ -140,6 +140,14 @@ public class SignTests
     }
 
     [Fact]
+    public void SigningTakesOnlyTheRootsDeclarationsWhenChildrenDeclareTheirOwnPrefix()
+    {
+        const string xml = "<Message xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"><Head xmlns:h=\"urn:head\"><h:Id>7</h:Id></Head><Body xmlns:h=\"urn:body\"><h:Id>8</h:Id></Body></Message>";
+        SignAndCheck((hsm, data, cert) => new Sign(hsm).Rsa1024Sign(data, cert, 16), xml, RsaCert, new Sha1Digest(), "SHA-1withRSA");
+        SignAndCheck((hsm, data, cert) => new SignSm2(hsm).Sm2Sign(data, cert, 0), xml, Sm2Cert, new SM3Digest(), "SM3withSM2");
+    }
+
+    [Fact]
     public void SigningFailsWithTheHsmsCodeWhenTheKeyIsMissingOrOfAnotherKind()
     {
         var hsm = new TORVOVIO();
