@@ -73,6 +73,14 @@ namespace Transfer.Tests
         }
 
         [Fact]
+        public void FixedWidthStringsAreCutToTheLength()
+        {
+            Encoding gb2312 = Encoding.GetEncoding("GB2312");
+            Assert.Equal("ABC", Helper.GetString("ABCDEF", gb2312, 3));
+            Assert.Equal("中 ", Helper.GetString("中文", gb2312, 3));
+        }
+
+        [Fact]
         public void FilesAndLog()
         {
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());

@@ -8,12 +8,10 @@ namespace CommonUtility
     /// </summary>
     public class CacheFactory<K,T>
     {
-        private static Dictionary<string, CacheHelper<K,T>> Mapping;
+        private static Dictionary<string, CacheHelper<K,T>> Mapping = new Dictionary<string, CacheHelper<K, T>> ( );
 
         public static void Clear ( string key )
         {
-            // This check runs outside the lock, so two threads can each create a dictionary and
-            // one of them may be replaced.
             if ( Mapping == null )
                 Mapping = new Dictionary<string ,CacheHelper<K,T>> ( ) ;
             

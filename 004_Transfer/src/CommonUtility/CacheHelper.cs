@@ -18,7 +18,7 @@ namespace CommonUtility
         /// <summary>
         /// 映射of(K,T)
         /// </summary>
-        public Dictionary<K, T> Mapping;
+        public Dictionary<K, T> Mapping = new Dictionary<K, T>();
 
         /// <summary>
         /// 信构造
@@ -36,7 +36,7 @@ namespace CommonUtility
         /// </summary>
         public void Clear()
         {
-            // The dictionary is created on first use, so Clear works before any Get has run.
+            // The dictionary is created with the helper, so Clear works before any Get has run.
             if (Mapping == null)
             {
                 Mapping = new Dictionary<K, T>();
@@ -80,13 +80,12 @@ namespace CommonUtility
                     }
                     else
                     {
-                        // The key is added only after GetCacheItem returns. If the loader throws
-                        // ArgumentException, nothing is stored and the lookup below throws
-                        // KeyNotFoundException.
+                        // The key is added only after GetCacheItem returns. If the loader throws,
+                        // nothing is stored and its exception reaches the caller.
                         Mapping.Add(key, GetCacheItem(key));
                     }
                 }
-                catch (ArgumentException)
+                catch (ArgumentException) when (Mapping.ContainsKey(key))
                 {
                 }
 

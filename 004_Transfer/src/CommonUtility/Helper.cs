@@ -256,7 +256,12 @@ namespace CommonUtility
         public static string GetString(string source, Encoding encoding, int length)
         {
             byte[] bytes = new byte[length];
-            encoding.GetBytes(source, 0, source.Length, bytes, 0);
+            int count = source.Length;
+            while (encoding.GetByteCount(source.Substring(0, count)) > length)
+            {
+                count--;
+            }
+            encoding.GetBytes(source, 0, count, bytes, 0);
             return encoding.GetString(bytes).Replace('\0', ' ');
         }
 

@@ -65,12 +65,15 @@ namespace CommonUtility
 
         public void ThreadListEnd()
         {
-            foreach (ThreadRunner runner in this.runnerList.Values)
+            lock (this.runnerList)
             {
-                runner.Timer.Dispose();
-                runner.CurrentThread.Abort();
+                foreach (ThreadRunner runner in this.runnerList.Values)
+                {
+                    runner.Timer.Dispose();
+                    runner.CurrentThread.Abort();
+                }
+                this.runnerList.Clear();
             }
-            this.runnerList.Clear();
         }
     }
 }
