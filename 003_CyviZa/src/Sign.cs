@@ -115,8 +115,8 @@ namespace CyviZa
                 // Searches for the closing quote starting two characters past '=', skipping the
                 // opening quote; a declaration written as p = "uri" or with single quotes breaks
                 // this offset.
-                var s2 = arrstring[i].IndexOf("\"", arrstring[i].IndexOf("=", StringComparison.Ordinal) + 2, StringComparison.Ordinal);
-                var declaration = " xmlns:" + arrstring[i].Substring(0, s2 + 1);
+                var closingQuote = item.IndexOf("\"", item.IndexOf("=", StringComparison.Ordinal) + 2, StringComparison.Ordinal);
+                var declaration = " xmlns:" + item.Substring(0, closingQuote + 1);
                 // A signed document repeats its declarations on SignedInfo: each is taken once.
                 if (!result.Contains(declaration))
                 {
@@ -137,10 +137,9 @@ namespace CyviZa
             //规范化xml
             XmlDsigC14NTransform signtransform = new XmlDsigC14NTransform();
             signtransform.LoadInput(doc);
-            Type type = typeof(Stream);
             // With typeof(Stream) the C14N transform returns a MemoryStream, which the cast relies
             // on.
-            MemoryStream ms = (MemoryStream)signtransform.GetOutput(type);
+            MemoryStream ms = (MemoryStream)signtransform.GetOutput(typeof(Stream));
             StreamReader sr = new StreamReader(ms);
             string sXMLPackageC14N = sr.ReadToEnd();
             ms.Dispose();
@@ -167,7 +166,7 @@ namespace CyviZa
             doc2.LoadXml(outdata);
             XmlDsigC14NTransform signtransform2 = new XmlDsigC14NTransform();
             signtransform2.LoadInput(doc2);
-            ms = (MemoryStream)signtransform2.GetOutput(type);
+            ms = (MemoryStream)signtransform2.GetOutput(typeof(Stream));
             sr = new StreamReader(ms);
             string chinaPortSignedInfoC14N = sr.ReadToEnd();
             ms.Dispose();
@@ -178,29 +177,29 @@ namespace CyviZa
         {
             string signvalue = "";
             //对规范化后的signedinfo签名
-            Result rt = swxaapi.SignSha1WithRSA1024(System.Text.Encoding.UTF8.GetBytes(infoc14N), System.Text.Encoding.UTF8.GetBytes(infoc14N).Length, keyindex);
+            Result rt = swxaapi.SignSha1WithRSA1024(Encoding.UTF8.GetBytes(infoc14N), Encoding.UTF8.GetBytes(infoc14N).Length, keyindex);
             if (rt.code != 0)
             {
                 return rt;
             }
             signvalue = rt.msg;
             string outputdata = "";
-            rt = GetSignaturStr(infoc14N, signvalue, certNo, X509Data);
+            rt = GetSignatureStr(infoc14N, signvalue, certNo, X509Data);
             if (rt.code != 0)
             {
                 return rt;
             }
             outputdata = rt.msg;
 
-            XmlDocument xmlCopyDcument = new XmlDocument();
-            xmlCopyDcument.LoadXml(outputdata);
+            XmlDocument xmlCopyDocument = new XmlDocument();
+            xmlCopyDocument.LoadXml(outputdata);
             if (doc.DocumentElement != null)
-                if (xmlCopyDcument.DocumentElement != null)
-                    doc.DocumentElement.AppendChild(doc.ImportNode(xmlCopyDcument.DocumentElement, true));
+                if (xmlCopyDocument.DocumentElement != null)
+                    doc.DocumentElement.AppendChild(doc.ImportNode(xmlCopyDocument.DocumentElement, true));
             // InnerXml is returned without an XML declaration.
             return new Result(0, doc.InnerXml, null);
         }
-        private Result GetSignaturStr(string signinfo, string signedvalue, string certNo, string X509Data)
+        private Result GetSignatureStr(string signinfo, string signedvalue, string certNo, string X509Data)
         {
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("<ds:Signature xmlns:ds=\"http://www.w3.org/2000/09/xmldsig#\">");
@@ -219,8 +218,7 @@ namespace CyviZa
             sb.Append("</ds:X509Data>");
             sb.AppendLine("</ds:KeyInfo>");
             sb.AppendLine("</ds:Signature>");
-            string outdata = Encoding.UTF8.GetString(Encoding.UTF8.GetBytes(sb.ToString()));
-            return new Result(0, outdata, null);
+            return new Result(0, sb.ToString(), null);
         }
 
         private Result GetSignedInfoStr(string digestvalue, string prefix)
@@ -239,8 +237,7 @@ namespace CyviZa
             sb.Append("<ds:DigestValue>");
             sb.Append(digestvalue);
             sb.AppendLine("</ds:DigestValue></ds:Reference></ds:SignedInfo>");
-            string outdata = Encoding.UTF8.GetString(Encoding.UTF8.GetBytes(sb.ToString()));
-            return new Result(0, outdata, null);
+            return new Result(0, sb.ToString(), null);
         }
         #endregion
         public void ShowMessage(string text)

@@ -110,8 +110,8 @@ namespace CyviZa
                 }
                 // The start offset of "=" plus 2 assumes the form p="uri" with double quotes and
                 // no spaces; other spellings give a wrong substring or an exception.
-                var s2 = arrstring[i].IndexOf("\"", arrstring[i].IndexOf("=", StringComparison.Ordinal) + 2, StringComparison.Ordinal);
-                var declaration = " xmlns:" + arrstring[i].Substring(0, s2 + 1);
+                var closingQuote = item.IndexOf("\"", item.IndexOf("=", StringComparison.Ordinal) + 2, StringComparison.Ordinal);
+                var declaration = " xmlns:" + item.Substring(0, closingQuote + 1);
                 // A signed document repeats its declarations on SignedInfo: each is taken once.
                 if (!result.Contains(declaration))
                 {
@@ -132,8 +132,7 @@ namespace CyviZa
             //规范化xml
             XmlDsigC14NTransform signtransform = new XmlDsigC14NTransform();
             signtransform.LoadInput(doc);
-            Type type = typeof(Stream);
-            MemoryStream ms = (MemoryStream)signtransform.GetOutput(type);
+            MemoryStream ms = (MemoryStream)signtransform.GetOutput(typeof(Stream));
             StreamReader sr = new StreamReader(ms);
             string sXMLPackageC14N = sr.ReadToEnd();
             ms.Dispose();
@@ -159,7 +158,7 @@ namespace CyviZa
             doc2.LoadXml(outdata);
             XmlDsigC14NTransform signtransform2 = new XmlDsigC14NTransform();
             signtransform2.LoadInput(doc2);
-            ms = (MemoryStream)signtransform2.GetOutput(type);
+            ms = (MemoryStream)signtransform2.GetOutput(typeof(Stream));
             sr = new StreamReader(ms);
 
             string chinaPortSignedInfoC14N = sr.ReadToEnd();
@@ -172,28 +171,28 @@ namespace CyviZa
         {
             string signvalue = "";
             //对规范化后的signedinfo签名
-            Result rt = swxaapi.SignSM3WithSM2(System.Text.Encoding.UTF8.GetBytes(infoc14N), System.Text.Encoding.UTF8.GetBytes(infoc14N).Length, keyindex);
+            Result rt = swxaapi.SignSM3WithSM2(Encoding.UTF8.GetBytes(infoc14N), Encoding.UTF8.GetBytes(infoc14N).Length, keyindex);
             if (rt.code != 0)
             {
                 return rt;
             }
             signvalue = rt.msg;
             string outputdata = "";
-            rt = GetSignaturStr(infoc14N, signvalue, certNo, X509Data);
+            rt = GetSignatureStr(infoc14N, signvalue, certNo, X509Data);
             if (rt.code != 0)
             {
                 return rt;
             }
             outputdata = rt.msg;
-            XmlDocument xmlCopyDcument = new XmlDocument();
-            xmlCopyDcument.LoadXml(outputdata);
+            XmlDocument xmlCopyDocument = new XmlDocument();
+            xmlCopyDocument.LoadXml(outputdata);
             if (doc.DocumentElement != null)
-                if (xmlCopyDcument.DocumentElement != null)
-                    doc.DocumentElement.AppendChild(doc.ImportNode(xmlCopyDcument.DocumentElement, true));
+                if (xmlCopyDocument.DocumentElement != null)
+                    doc.DocumentElement.AppendChild(doc.ImportNode(xmlCopyDocument.DocumentElement, true));
             // Returned without an XML declaration.
             return new Result(0, doc.InnerXml, null);
         }
-        private Result GetSignaturStr(string signinfo, string signedvalue, string certNo, string X509Data)
+        private Result GetSignatureStr(string signinfo, string signedvalue, string certNo, string X509Data)
         {
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("<ds:Signature xmlns:ds=\"http://www.w3.org/2000/09/xmldsig#\">");
@@ -212,13 +211,11 @@ namespace CyviZa
             sb.Append("</ds:X509Data>");
             sb.AppendLine("</ds:KeyInfo>");
             sb.AppendLine("</ds:Signature>");
-            string outdata = Encoding.UTF8.GetString(Encoding.UTF8.GetBytes(sb.ToString()));
-            return new Result(0, outdata, null);
+            return new Result(0, sb.ToString(), null);
         }
-        private Result GetSignedInfoStr_1(string digestvalue, string prefix)
+        private Result GetSignedInfoStrWithComments(string digestvalue, string prefix)
         {
-            StringBuilder sb = new StringBuilder();
-            string ss = "<ds:SignedInfo xmlns=\"http://www.chinaport.gov.cn/ceb\" xmlns:ds=\"http://www.w3.org/2000/09/xmldsig#\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\">" +
+            string head = "<ds:SignedInfo xmlns=\"http://www.chinaport.gov.cn/ceb\" xmlns:ds=\"http://www.w3.org/2000/09/xmldsig#\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\">" +
             "<ds:CanonicalizationMethod Algorithm=\"http://www.w3.org/TR/2001/REC-xml-c14n-20010315#WithComments\"></ds:CanonicalizationMethod>" +
             "<ds:SignatureMethod Algorithm=\"http://www.chinaport.gov.cn/2022/04/xmldsig#sm2-sm3\"></ds:SignatureMethod>" +
             "<ds:Reference URI=\"\">" +
@@ -227,9 +224,8 @@ namespace CyviZa
             "</ds:Transforms>" +
             "<ds:DigestMethod Algorithm=\"http://www.chinaport.gov.cn/2022/04/xmldsig#sm3\"></ds:DigestMethod>" +
             "<ds:DigestValue>";
-            string ss2 = "</ds:DigestValue></ds:Reference></ds:SignedInfo>";
-            string result = ss + digestvalue + ss2;
-            return new Result(0, result, null);
+            string tail = "</ds:DigestValue></ds:Reference></ds:SignedInfo>";
+            return new Result(0, head + digestvalue + tail, null);
         }
         private Result GetSignedInfoStr(string digestvalue, string prefix)
         {
@@ -247,8 +243,7 @@ namespace CyviZa
             sb.Append("<ds:DigestValue>");
             sb.Append(digestvalue);
             sb.AppendLine("</ds:DigestValue></ds:Reference></ds:SignedInfo>");
-            string outdata = Encoding.UTF8.GetString(Encoding.UTF8.GetBytes(sb.ToString()));
-            return new Result(0, outdata, null);
+            return new Result(0, sb.ToString(), null);
         }
         #endregion
         public void ShowMessage(string text)
