@@ -35,9 +35,8 @@ namespace MELNEMEX.TestProject.DALSQLite
             return entity;
         }
 
-        protected override Hashtable GetHashByEntity(CustomerInfo obj)
+        protected override Hashtable GetHashByEntity(CustomerInfo model)
         {
-            CustomerInfo model = (CustomerInfo)obj;
             Hashtable ht = new Hashtable();
             ht.Add("ID", model.ID); 
             ht.Add("Name", model.Name); 
