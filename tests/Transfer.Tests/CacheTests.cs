@@ -6,7 +6,7 @@ using Xunit;
 namespace Transfer.Tests
 {
     /// <summary>
-    /// J18: CacheHelper loads each key once until cleared; CacheFactory keeps one helper per name.
+    /// CacheHelper loads each key once until cleared; CacheFactory keeps one helper per name.
     /// </summary>
     public class CacheTests
     {

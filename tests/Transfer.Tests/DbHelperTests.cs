@@ -9,7 +9,7 @@ using Xunit;
 namespace Transfer.Tests
 {
     /// <summary>
-    /// J18: DbHelper's statements run on the SQLite database made from the schema.
+    /// DbHelper's statements run on the SQLite database made from the schema.
     /// </summary>
     public class DbHelperTests
     {

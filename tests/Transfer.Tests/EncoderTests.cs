@@ -9,7 +9,7 @@ using Xunit;
 namespace Transfer.Tests
 {
     /// <summary>
-    /// J16: the fixed-width SzcMsgVer200901 encoder and HeadEmpty, which takes its header from the map.
+    /// The fixed-width SzcMsgVer200901 encoder and HeadEmpty, which takes its header from the map.
     /// </summary>
     public class EncoderTests
     {

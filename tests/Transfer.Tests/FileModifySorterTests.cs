@@ -7,7 +7,7 @@ using Sorter = Transfer.CommonUtility.FileModifySorter;
 namespace Transfer.Tests
 {
     /// <summary>
-    /// J18: FileModifySorter orders files by write time, missing entries first.
+    /// FileModifySorter orders files by write time, missing entries first.
     /// </summary>
     public class FileModifySorterTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 namespace Transfer.Tests
 {
     /// <summary>
-    /// J18: Helper's parsing, paged SQL, joins, fixed-width strings, files and log.
+    /// Helper's parsing, paged SQL, joins, fixed-width strings, files and log.
     /// </summary>
     public class HelperTests
     {

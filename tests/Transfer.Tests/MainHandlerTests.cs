@@ -12,7 +12,7 @@ using Xunit;
 namespace Transfer.Tests
 {
     /// <summary>
-    /// J14: MainHandler.Transfer as the runner calls it, from one MQ stand-in queue to another.
+    /// MainHandler.Transfer as the runner calls it, from one MQ stand-in queue to another.
     /// </summary>
     public class MainHandlerTests : IDisposable
     {

@@ -11,7 +11,7 @@ using Xunit;
 namespace Transfer.Tests
 {
     /// <summary>
-    /// J15: MqHandler on the MQ stand-in, whose queues are folders under MQ_ROOT.
+    /// MqHandler on the MQ stand-in, whose queues are folders under MQ_ROOT.
     /// </summary>
     public class MqHandlerTests : IDisposable
     {

@@ -9,7 +9,7 @@ using Xunit;
 namespace Transfer.Tests
 {
     /// <summary>
-    /// J13 (the start) and J18's ThreadController: runners are started, restarted by the check
+    /// The start and ThreadController: runners are started, restarted by the check
     /// when their thread ends, and ended by ThreadListEnd; a sleeping runner is told apart.
     /// </summary>
     public class ThreadControllerTests

@@ -9,7 +9,7 @@ using Xunit;
 namespace Transfer.Tests
 {
     /// <summary>
-    /// J17: every TransferAdapter query on a SQLite database made from the schema.
+    /// Every TransferAdapter query on a SQLite database made from the schema.
     /// </summary>
     public class TransferAdapterTests
     {
