@@ -51,16 +51,16 @@ namespace Transfer.Tests
         {
             ThreadController controller = new ThreadController();
             CountingRunner runner = new CountingRunner { Name = "runner-" + Guid.NewGuid() };
-            controller.TheadStart(runner);
+            controller.ThreadStart(runner);
             Thread first = runner.CurrentThread;
             Assert.True(WaitFor(() => runner.Runs > 0));
             // Between turns the runner's thread sleeps; the thread running this test does not.
-            Assert.True(WaitFor(() => ThreadController.IsThreadSleepping(first)));
-            Assert.False(ThreadController.IsThreadSleepping(Thread.CurrentThread));
-            Assert.False(ThreadController.IsThreadSleepping(null));
+            Assert.True(WaitFor(() => ThreadController.IsThreadSleeping(first)));
+            Assert.False(ThreadController.IsThreadSleeping(Thread.CurrentThread));
+            Assert.False(ThreadController.IsThreadSleeping(null));
 
             // A second start under the same name keeps the running one.
-            Assert.Same(runner, controller.TheadStart(new CountingRunner { Name = runner.Name }));
+            Assert.Same(runner, controller.ThreadStart(new CountingRunner { Name = runner.Name }));
 
             first.Abort();
             Assert.True(WaitFor(() => runner.CurrentThread != first && ThreadController.IsThreadRunning(runner.CurrentThread)));

@@ -385,11 +385,11 @@ namespace CommonUtility
         }
 
         /// <summary>
-        /// Gets the like befine.
+        /// Gets the like before.
         /// </summary>
         /// <param name="field">The field.</param>
         /// <returns>System.String.</returns>
-        public static string GetLikeBefine(string field)
+        public static string GetLikeBefore(string field)
         {
             return Wildcard + field;
         }
@@ -502,13 +502,13 @@ namespace CommonUtility
         /// </summary>
         /// <param name="objectInfo">The object info.</param>
         /// <param name="whereSqlClauseBuilder">The where SQL clause builder.</param>
-        /// <param name="orderBySqlClauseBuilderclauseBuilder">The order by SQL clause builderclause builder.</param>
-        public static void LoadTopOne<T>(T objectInfo, WhereSqlClauseBuilder whereSqlClauseBuilder, OrderBySqlClauseBuilder orderBySqlClauseBuilderclauseBuilder) where T : IDBObject, new()
+        /// <param name="orderBySqlClauseBuilder">The order by SQL clause builder.</param>
+        public static void LoadTopOne<T>(T objectInfo, WhereSqlClauseBuilder whereSqlClauseBuilder, OrderBySqlClauseBuilder orderBySqlClauseBuilder) where T : IDBObject, new()
         {
 
             // This calls the overload that fills the given objectInfo from the first returned row.
             // The object is left unchanged when no row matches.
-            ExecuteObject<T>(GetSelectTopOneString(objectInfo.TableName, whereSqlClauseBuilder, orderBySqlClauseBuilderclauseBuilder), objectInfo);
+            ExecuteObject<T>(GetSelectTopOneString(objectInfo.TableName, whereSqlClauseBuilder, orderBySqlClauseBuilder), objectInfo);
         }
 
         /// <summary>

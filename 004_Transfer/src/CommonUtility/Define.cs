@@ -55,9 +55,9 @@ namespace CommonUtility
         public const string ApplicationName = "HRExtend";
 
         /// <summary>
-        /// The artilce edit URL format
+        /// The article edit URL format
         /// </summary>
-        public const string ArtilceEditUrlFormt = "/Forum/ArticleEdit.aspx?TopicID={0}";
+        public const string ArticleEditUrlFormat = "/Forum/ArticleEdit.aspx?TopicID={0}";
 
         /// <summary>
         /// The assess user list URL format
@@ -90,9 +90,9 @@ namespace CommonUtility
         public const string CommandName = "LINK";
 
         /// <summary>
-        /// The comment list URLT format
+        /// The comment list URL format
         /// </summary>
-        public const string CommentListUrlFormt = "/Forum/CommentList.aspx?ParentID={0}";
+        public const string CommentListUrlFormat = "/Forum/CommentList.aspx?ParentID={0}";
 
         /// <summary>
         /// The condition
@@ -269,9 +269,9 @@ namespace CommonUtility
         public const string TOP = "TOP";
 
         /// <summary>
-        /// The topic list URLT format
+        /// The topic list URL format
         /// </summary>
-        public const string TopicListUrlFormt = "/Forum/TopicList.aspx?";
+        public const string TopicListUrlFormat = "/Forum/TopicList.aspx?";
 
         /// <summary>
         /// 上传操作的结果
@@ -328,13 +328,13 @@ namespace CommonUtility
         public const string ViewProcessScriptKey = "ViewProcess";
 
         /// <summary>
-        /// The vote edit URLT format
+        /// The vote edit URL format
         /// </summary>
-        public const string VoteEditUrlFormt = "/Forum/VoteEdit.aspx?ParentID={0}";
+        public const string VoteEditUrlFormat = "/Forum/VoteEdit.aspx?ParentID={0}";
 
         /// <summary>
-        /// The vote option edit URLT format
+        /// The vote option edit URL format
         /// </summary>
-        public const string VoteOptionEditUrlFormt = "/Forum/VoteOptionEdit.aspx?VoteID={0}";
+        public const string VoteOptionEditUrlFormat = "/Forum/VoteOptionEdit.aspx?VoteID={0}";
     }
 }

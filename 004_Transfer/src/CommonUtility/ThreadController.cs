@@ -19,7 +19,7 @@ namespace CommonUtility
                 ThreadRunner current = runner as ThreadRunner;
                 if (!IsThreadRunning(current.CurrentThread))
                 {
-                    current = this.TheadStart(current);
+                    current = this.ThreadStart(current);
                     Helper.Log(string.Format(ThreadController.threadCheckFormat, current.Name));
                 }
             }
@@ -30,12 +30,12 @@ namespace CommonUtility
             return (thread != null && (thread.ThreadState & (ThreadState.Unstarted | ThreadState.Stopped)) == 0);
         }
 
-        public static bool IsThreadSleepping(Thread thread)
+        public static bool IsThreadSleeping(Thread thread)
         {
             return (thread != null && (thread.ThreadState & ThreadState.WaitSleepJoin) != 0);
         }
 
-        public ThreadRunner TheadStart(ThreadRunner runner)
+        public ThreadRunner ThreadStart(ThreadRunner runner)
         {
             lock (this.runnerList)
             {

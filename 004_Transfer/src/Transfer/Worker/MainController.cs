@@ -22,8 +22,8 @@ namespace Transfer.Worker {
                     
                     foreach (DataRow dataRow in dtReceiverList.Rows) {
                         ReceiveConfig receiveConfig = DbHelper.DataToObject<ReceiveConfig>(dataRow);
-                        MainRunner mainRuner = new MainRunner { Name = receiveConfig.ResourceID, ReceiveConfig = receiveConfig };
-                        this.TheadStart(mainRuner);
+                        MainRunner mainRunner = new MainRunner { Name = receiveConfig.ResourceID, ReceiveConfig = receiveConfig };
+                        this.ThreadStart(mainRunner);
                     }
                 }
                 catch (Exception ex) {

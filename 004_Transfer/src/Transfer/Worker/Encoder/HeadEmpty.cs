@@ -29,7 +29,7 @@ namespace Transfer.Worker.Encoder {
             // When both are empty they share one new ID; when only one is empty it copies the
             // other, so both are always set after decode.
             if (Helper.IsStringEmpty(message.FileName) && Helper.IsStringEmpty(message.MessageID)) {
-                message.FileName = message.MessageID = GetReourceIDByNow();
+                message.FileName = message.MessageID = GetResourceIDByNow();
             }
             if (Helper.IsStringEmpty(message.FileName)) {
                 message.FileName = message.MessageID;
@@ -67,7 +67,7 @@ namespace Transfer.Worker.Encoder {
             }
         }
 
-        public static string GetReourceIDByNow() {
+        public static string GetResourceIDByNow() {
             // Example: 20240101123000 followed by a 36-character GUID, 50 characters in all.
             return DateTime.Now.ToString("yyyyMMddHHmmss")+Guid.NewGuid().ToString();// yyyyMMddHHmmss+GUID
         }

@@ -115,7 +115,7 @@ namespace Transfer.Worker.Handler {
                     return null;
                 }
 
-                int iNum = MqHandler.GetappSettings("ReceiveNum");
+                int iNum = MqHandler.GetAppSettings("ReceiveNum");
 
                 // Reads at most ReceiveNum messages per call; with ReceiveNum 100 and depth 250 it
                 // takes 100 and leaves 150.
@@ -217,7 +217,7 @@ namespace Transfer.Worker.Handler {
         /// <summary>
         /// A missing or non-numeric setting gives 100.
         /// </summary>
-        public static int GetappSettings(string key) {
+        public static int GetAppSettings(string key) {
             int iNum;
             try {
                 iNum = int.Parse(ConfigurationManager.AppSettings[key]);
