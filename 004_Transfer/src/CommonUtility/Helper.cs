@@ -34,11 +34,11 @@ namespace CommonUtility
         private Helper()
         { }
 
-        public static bool BoolParse(string dateString)
+        public static bool BoolParse(string boolString)
         {
             try
             {
-                return bool.Parse(dateString.Trim());
+                return bool.Parse(boolString.Trim());
             }
             catch (Exception ex)
             {
@@ -112,16 +112,16 @@ namespace CommonUtility
             return bytes;
         }
 
-        public static int GetCount(IDBObject instance, string num, string whereString)
+        public static int GetCount(IDBObject instance, string selectCondition, string whereString)
         {
-            return Helper.ObjectToNum(DbHelper.ExecuteScalar(Helper.GetCountString(instance.TableName, num, whereString)));
+            return Helper.ObjectToNum(DbHelper.ExecuteScalar(Helper.GetCountString(instance.TableName, selectCondition, whereString)));
         }
 
-        public static int GetCount(string typeName, string num, string whereString)
+        public static int GetCount(string typeName, string selectCondition, string whereString)
         {
             IDBObject instance;
             instance = ChinaCustoms.Framework.DeluxeWorks.Library.Core.TypeCreator.CreateInstance(typeName) as IDBObject;
-            return Helper.GetCount(instance, num, whereString);
+            return Helper.GetCount(instance, selectCondition, whereString);
         }
 
         /// <summary>

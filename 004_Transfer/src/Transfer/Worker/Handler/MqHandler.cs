@@ -82,8 +82,8 @@ namespace Transfer.Worker.Handler {
 
                 //mqUriName is MQ名 mqQueueName is Queue名
                 GetMqName(receiveConfig.Uri, out mqUriName, out mqQueueName);
-                string[] mqtemps = mqUriName.Split('|');
-                if (mqtemps.Length == 1) {
+                string[] mqUriParts = mqUriName.Split('|');
+                if (mqUriParts.Length == 1) {
                     //代表本地队列管理器的设置
                     try {
                         qMgr = new MQQueueManager(mqUriName);
@@ -97,11 +97,11 @@ namespace Transfer.Worker.Handler {
                 }
                 else {
                     try {
-                        /*远程队列管理器的设置 mqtemps[0]-> 203.0.113.10/3401/CHANNEL1/1381 远程队列的
+                        /*远程队列管理器的设置 mqUriParts[0]-> 203.0.113.10/3401/CHANNEL1/1381 远程队列的
                          *                                Hostname/MQ端口/MQ channel/操作windows系统是，需设定CCSID
                          * */
-                        Hashtable connProperties = InitMqEnvironment(mqtemps[0]);
-                        qMgr = new MQQueueManager(mqtemps[1], connProperties);
+                        Hashtable connProperties = InitMqEnvironment(mqUriParts[0]);
+                        qMgr = new MQQueueManager(mqUriParts[1], connProperties);
                     }
                     catch(Exception){
                         return null;
@@ -115,11 +115,11 @@ namespace Transfer.Worker.Handler {
                     return null;
                 }
 
-                int iNum = MqHandler.GetAppSettings("ReceiveNum");
+                int receiveNum = MqHandler.GetAppSettings("ReceiveNum");
 
                 // Reads at most ReceiveNum messages per call; with ReceiveNum 100 and depth 250 it
                 // takes 100 and leaves 150.
-                int maxnum = queue.CurrentDepth > iNum ? iNum : queue.CurrentDepth;
+                int maxnum = queue.CurrentDepth > receiveNum ? receiveNum : queue.CurrentDepth;
                 for (int i = 0; i < maxnum; i++) {
                     inMessage = new MQMessage();
                     queue.Get(inMessage, getMessageOptions);
@@ -179,13 +179,13 @@ namespace Transfer.Worker.Handler {
                 // out every message of this call.
                 pmo.Options = pmo.Options + MQC.MQPMO_SYNCPOINT;
                 GetMqName(sendConfig.Uri, out mqUriName,out mqQueueName);
-                string[] mqtemps = mqUriName.Split('|');
-                if (mqtemps.Length == 1) {
+                string[] mqUriParts = mqUriName.Split('|');
+                if (mqUriParts.Length == 1) {
                     qMgr = new MQQueueManager(mqUriName);
                 }
                 else {
-                    Hashtable connProperties = InitMqEnvironment(mqtemps[0]);
-                    qMgr = new MQQueueManager(mqtemps[1],connProperties);
+                    Hashtable connProperties = InitMqEnvironment(mqUriParts[0]);
+                    qMgr = new MQQueueManager(mqUriParts[1],connProperties);
                 }
                 
                 queue = qMgr.AccessQueue(mqQueueName, openOptions);
