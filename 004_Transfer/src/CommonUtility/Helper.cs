@@ -119,8 +119,7 @@ namespace CommonUtility
 
         public static int GetCount(string typeName, string selectCondition, string whereString)
         {
-            IDBObject instance;
-            instance = ChinaCustoms.Framework.DeluxeWorks.Library.Core.TypeCreator.CreateInstance(typeName) as IDBObject;
+            IDBObject instance = TypeCreator.CreateInstance(typeName) as IDBObject;
             return Helper.GetCount(instance, selectCondition, whereString);
         }
 
@@ -186,8 +185,7 @@ namespace CommonUtility
 
         public static DataTable GetList(string typeName, string num, string whereString, string sortExpression, int startRowIndex, int maximumRows)
         {
-            IDBObject instance;
-            instance = ChinaCustoms.Framework.DeluxeWorks.Library.Core.TypeCreator.CreateInstance(typeName) as IDBObject;
+            IDBObject instance = TypeCreator.CreateInstance(typeName) as IDBObject;
             return Helper.GetList(instance, num, whereString, sortExpression, startRowIndex, maximumRows);
         }
 
@@ -277,7 +275,7 @@ namespace CommonUtility
         {
             string content = encoding.GetString(source, startIndex, length);
             startIndex = startIndex + length;
-            return content.ToString();
+            return content;
         }
 
         public static int IntParse(string intString)

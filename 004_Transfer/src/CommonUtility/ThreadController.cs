@@ -46,14 +46,12 @@ namespace CommonUtility
                     {
                         return value;
                     }
-                    ThreadRunner stopped = this.runnerList[runner.Name];
-                    stopped.Timer.Dispose();
-                    stopped.Timer = null;
-                    stopped.CurrentThread = null;
+                    value.Timer.Dispose();
+                    value.Timer = null;
+                    value.CurrentThread = null;
                     this.runnerList.Remove(runner.Name);
                 }
-                Thread thread;
-                thread = new Thread(new ThreadStart(runner.Run));
+                Thread thread = new Thread(new ThreadStart(runner.Run));
                 thread.Start();
                 runner.CurrentThread = thread;
                 this.runnerList.Add(runner.Name, runner);

@@ -34,7 +34,7 @@ namespace Transfer.DataObjects
         /// </summary>
         private static ReceiveConfig emptyInstance = new ReceiveConfig();
         private string handlerType ;
-        private System.DateTime lastTimeQuery ;
+        private DateTime lastTimeQuery ;
         private int level ;
         private string machineName ;
         private string messageEncoding ;
@@ -61,7 +61,7 @@ namespace Transfer.DataObjects
         }
 
         [ORFieldMapping("LastTimeQuery")]
-        public System.DateTime LastTimeQuery
+        public DateTime LastTimeQuery
         {
             get { return this.lastTimeQuery ; }
             set { this.lastTimeQuery = value ; }

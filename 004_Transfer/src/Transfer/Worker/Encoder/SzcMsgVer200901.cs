@@ -70,8 +70,7 @@ namespace Transfer.Worker.Encoder {
         public byte[] GetBytesFromMessage(Message message, Encoding encoding) {
             // Version comes first, then GetMessageHead, which leaves version out; the order must
             // match GetMessageFromBytes.
-            string result = string.Empty +
-                            Helper.GetString(message.Version, encoding, 32) + GetMessageHead(message, encoding);
+            string result = Helper.GetString(message.Version, encoding, 32) + GetMessageHead(message, encoding);
             return Helper.JoinBytes(encoding.GetBytes(result), message.Body);
         }
 
