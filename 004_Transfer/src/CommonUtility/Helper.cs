@@ -134,11 +134,11 @@ namespace CommonUtility
         {
             if (Helper.IsObjectStringEmpty(selectCondition))
             {
-                selectCondition = " * ";
+                selectCondition = DbHelper.DefaultSelectString;
             }
             if (Helper.IsObjectStringEmpty(whereCondition))
             {
-                whereCondition = " 1=1 ";
+                whereCondition = DbHelper.DefaultWhereString;
             }
             string CountFormat = "SELECT COUNT({0}) FROM {1} WHERE {2}";
             return string.Format(CountFormat, selectCondition, tableName, whereCondition);
@@ -179,7 +179,7 @@ namespace CommonUtility
             {
                 selectString = string.Format(Helper.topN, num);
             }
-            selectString += " * ";
+            selectString += DbHelper.DefaultSelectString;
             return DbHelper.ExecuteDataSet(Helper.GetPagedString(instance.TableName, selectString, sortExpression, whereString, startRowIndex, maximumRows)).Tables[0];
         }
 
@@ -203,15 +203,15 @@ namespace CommonUtility
         {
             if (Helper.IsObjectStringEmpty(sortExpression))
             {
-                sortExpression = " ResourceID ";
+                sortExpression = DbHelper.DefaultOrderByString;
             }
             if (Helper.IsObjectStringEmpty(selectCondition))
             {
-                selectCondition = " * ";
+                selectCondition = DbHelper.DefaultSelectString;
             }
             if (Helper.IsObjectStringEmpty(whereCondition))
             {
-                whereCondition = " 1=1 ";
+                whereCondition = DbHelper.DefaultWhereString;
             }
             if (Helper.IsNumEmpty(startRowIndex) && Helper.IsNumEmpty(maximumRows))
             {

@@ -95,7 +95,7 @@ namespace Transfer.DAL
         {
             string machineName = Environment.MachineName;
             WhereSqlClauseBuilder builder = new WhereSqlClauseBuilder();
-            builder.AppendItem ( ReceiveConfig.MACHINE_NAME , DbHelper.GetLikeFull ( machineName ) , " LIKE " );
+            builder.AppendItem ( ReceiveConfig.MACHINE_NAME , DbHelper.GetLikeFull ( machineName ) , DbHelper.Like );
             builder.AppendItem ( ReceiveConfig.VALID , true ) ;
 
             string whereString = builder.ToSqlString ( DbHelper.SqlBuilder ) ;

@@ -55,7 +55,7 @@ namespace Transfer.Worker.Encoder {
 
             // Trim is needed because the 32-character field is padded.
             if (message.Version.Trim() != Version) {
-                string error = string.Format("ERROR VERSION {0}:错误的版本号{0}，应为{1}", message.Version, Version);
+                string error = string.Format(Define.ERROR_VERSION, message.Version, Version);
                 Helper.Throw(new Exception(error), error);
             }
 

@@ -23,7 +23,7 @@ namespace Transfer.Worker.Handler {
             string[] mqNames = uri.Split('@');
             if (mqNames.Length != 2) {
                 throw new AppException(string.Format(
-                    "ERROR MQ URI {0}:错误的MQ名字{0}", uri));
+                    Define.ERROR_MQ_URI, uri));
             }
             mqManager = mqNames[0];
             mqQueue = mqNames[1];
@@ -144,7 +144,7 @@ namespace Transfer.Worker.Handler {
                 }
 
                 throw new AppException(string.Format(
-                    "ERROR MQ 接收 {0}:MQ接收异常{0} Message{1}", receiveConfig.Uri + "code:" + mqEx.ReasonCode, mqEx.ToString()));
+                    Define.ERROR_MQ_RECEIVE, receiveConfig.Uri + "code:" + mqEx.ReasonCode, mqEx.ToString()));
             }
             catch (Exception ex) {
                 if (qMgr != null) {
@@ -152,7 +152,7 @@ namespace Transfer.Worker.Handler {
                 }
 
                 throw new AppException(string.Format(
-                    "ERROR MQ 接收 {0}:MQ接收异常{0} Message{1}", receiveConfig.Uri, Helper.GetErrorString(ex)));
+                    Define.ERROR_MQ_RECEIVE, receiveConfig.Uri, Helper.GetErrorString(ex)));
             }
             finally {
                 // Runs on every path, including the early null returns.
@@ -201,7 +201,7 @@ namespace Transfer.Worker.Handler {
             catch (MQException mqEx) {
                 if (qMgr != null) qMgr.Backout();
                 throw new AppException(string.Format(
-                    "ERROR MQ SEND {0}:MQ发送异常{0} Message{1}", sendConfig.Uri + "code:" + mqEx.ReasonCode, Helper.GetErrorString(mqEx)));
+                    Define.ERROR_MQ_SEND, sendConfig.Uri + "code:" + mqEx.ReasonCode, Helper.GetErrorString(mqEx)));
             }
             finally {
                 if (!Helper.IsNoData(queue)) {
