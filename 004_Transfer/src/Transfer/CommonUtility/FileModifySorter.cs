@@ -26,7 +26,7 @@ namespace Transfer.CommonUtility
                 return 0 ;
             } 
         
-            // The reaching here means at least one argument is empty. When x has data, y is the
+            // Reaching here means at most one argument is empty. When x has data and y is the
             // empty one, so x sorts after it.
             if ( false == Helper.IsNoData ( x ) )
             {

@@ -88,7 +88,7 @@ namespace Transfer.Worker.Encoder {
             message.ShareTime = StringToDate(Helper.GetString(messageValue, encoding, ref i, 19));
             message.ReceiveTime = StringToDate(Helper.GetString(messageValue, encoding, ref i, 19));
             message.MessageID = Helper.GetString(messageValue, encoding, ref i, 64);
-            // Everything after the 256-byte header is taken as the body.
+            // Everything after the 284-byte header is taken as the body.
             message.Body = Helper.GetBytes(messageValue, encoding, ref i);
             return message;
         }
