@@ -41,14 +41,14 @@ namespace CommonUtility
             {
                 if (this.runnerList.ContainsKey(runner.Name))
                 {
-                    ThreadRunner value = runnerList[runner.Name];
-                    if (ThreadController.IsThreadRunning(value.CurrentThread))
+                    ThreadRunner existing = runnerList[runner.Name];
+                    if (ThreadController.IsThreadRunning(existing.CurrentThread))
                     {
-                        return value;
+                        return existing;
                     }
-                    value.Timer.Dispose();
-                    value.Timer = null;
-                    value.CurrentThread = null;
+                    existing.Timer.Dispose();
+                    existing.Timer = null;
+                    existing.CurrentThread = null;
                     this.runnerList.Remove(runner.Name);
                 }
                 Thread thread = new Thread(new ThreadStart(runner.Run));
