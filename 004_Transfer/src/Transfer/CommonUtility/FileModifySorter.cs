@@ -27,7 +27,7 @@ namespace Transfer.CommonUtility
             } 
         
             // Reaching here means at most one argument is empty. When x has data and y is the
-            // empty one, so x sorts after it.
+            // empty one, x sorts after it.
             if ( false == Helper.IsNoData ( x ) )
             {
                 if ( Helper.IsNoData (y) )
