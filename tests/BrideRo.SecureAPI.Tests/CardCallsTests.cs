@@ -6,7 +6,7 @@ using Org.BouncyCastle.Security;
 using Xunit;
 
 /// <summary>
-/// J7: the WSSPSecureAPI calls beyond SecureCardUtils, on the card stand-in.
+/// The WSSPSecureAPI calls beyond SecureCardUtils, on the card stand-in.
 /// </summary>
 [Collection("card")]
 public class CardCallsTests

@@ -5,7 +5,7 @@ using BrideRo.SecureAPI;
 using Xunit;
 
 /// <summary>
-/// J6: every SecureCardUtils call on the card stand-in.
+/// Every SecureCardUtils call on the card stand-in.
 /// </summary>
 [Collection("card")]
 public class SecureCardUtilsTests

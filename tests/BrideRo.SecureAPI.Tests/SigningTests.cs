@@ -19,7 +19,7 @@ using Org.BouncyCastle.X509;
 using Xunit;
 
 /// <summary>
-/// J1–J5: the batch signers and the single-message signers. The card stand-in keeps one state a
+/// The batch signers and the single-message signers. The card stand-in keeps one state a
 /// process, so every class that touches it runs in the one collection "card".
 /// </summary>
 [Collection("card")]
