@@ -46,15 +46,15 @@ namespace BrideRo.SecureAPI
             ResultValue result = new ResultValue();
             try
             {
-                uint singed = 0;
+                uint signed = 0;
                 string chSerialNumber = null;
                 // A nonzero return is the device status code. It is copied into Code unchanged so
                 // callers can tell failures apart.
-                singed = WSSPSecureAPI.SpcGetCardID(out chSerialNumber);
-                if (singed != 0)
+                signed = WSSPSecureAPI.SpcGetCardID(out chSerialNumber);
+                if (signed != 0)
                 {
-                    LogTextUtils.Write(@"获取卡号失败！错误代码：" + singed);
-                    return new ResultValue { IsSuccess = false, Code = Convert.ToUInt32(singed), Message = "获取卡号失败！" };
+                    LogTextUtils.Write(@"获取卡号失败！错误代码：" + signed);
+                    return new ResultValue { IsSuccess = false, Code = signed, Message = "获取卡号失败！" };
                 }
                 result.IsSuccess = true;
                 // The card number is returned in Message, not Value, and Value stays null on this
@@ -116,7 +116,7 @@ namespace BrideRo.SecureAPI
                 result.IsSuccess = true;
                 // 131328 is the device flag value this code maps to SM2. Any other successful flag
                 // value, including 0, is reported as RSA.
-                if (uiDevSignFlag == 131328)
+                if (uiDevSignFlag == SGD.SGD_SM2_1)
                 {
                     result.Message = "SM2";
                     // Value holds the SGD algorithm constant for later calls, and Message holds

@@ -131,7 +131,7 @@ namespace BrideRo.SecureAPI
                 signed = SDFSecureAPI.SpcGetCertNo(x509, out chSerialNumber);
                 if (signed != 0)
                 {
-                    return new ResultValue {  IsSuccess = false, Code = Convert.ToUInt32(signed), Message = "获取证书号失败！" };
+                    return new ResultValue {  IsSuccess = false, Code = signed, Message = "获取证书号失败！" };
                 }
                 result.IsSuccess = true;
                 result.Message = chSerialNumber;
@@ -161,7 +161,7 @@ namespace BrideRo.SecureAPI
                 signed = SDFSecureAPI.SpcGetSignCert(x509,out chCertNo);
                 if (signed != 0)
                 {
-                    return new ResultValue { IsSuccess = false, Code = Convert.ToUInt32(signed), Message = "获取证书内容失败！" };
+                    return new ResultValue { IsSuccess = false, Code = signed, Message = "获取证书内容失败！" };
                 }
                 result.IsSuccess = true;
                 result.Message = chCertNo;
