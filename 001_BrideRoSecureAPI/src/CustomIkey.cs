@@ -81,10 +81,10 @@ namespace BrideRo.SecureAPI
         }
 
 
-        private static string GetNo( string fistString )
+        private static string GetNo( string firstString )
         {
             // 随机序列号相关的内容
-            SoftNumericalOrder numerical = new SoftNumericalOrder( fistString, "yyyyMMddHHmmss", 4, AppDomain.CurrentDomain.BaseDirectory + "numericalOrder.txt" );
+            SoftNumericalOrder numerical = new SoftNumericalOrder( firstString, "yyyyMMddHHmmss", 4, AppDomain.CurrentDomain.BaseDirectory + "numericalOrder.txt" );
             string no = numerical.GetNumericalOrder( );
             string extend = no.Substring( no.Length - 4, 4 );
             // When the four-digit suffix reaches 9997 the stored counter is reset, so the next

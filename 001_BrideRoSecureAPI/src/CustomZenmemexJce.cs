@@ -32,9 +32,6 @@ namespace BrideRo.SecureAPI
             void* hDevice = null; void* hSession = null;
             try
             {
-                string SenderId = sendid;
-                int KeyID = keyindex;
-
                 // Open order is device then session; closing below runs in the reverse order.
                 if (!SecureSDFUtils.SpcOpenDevice( &hDevice ).IsSuccess) return null;
                 // If the session fails to open, the device just opened is closed and null returned.
@@ -43,10 +40,10 @@ namespace BrideRo.SecureAPI
                 foreach (var item in xmlList)
                 {
                     // The number is taken before signing, so failed items still use up a serial.
-                    string no = GetNo( SenderId );
+                    string no = GetNo( sendid );
                     // Signing uses the session handle opened above, so it must stay open for the
                     // whole loop.
-                    string data = SignatureZenmemexJce.DoSign( hSession, item.Value, KeyID, certPath );
+                    string data = SignatureZenmemexJce.DoSign( hSession, item.Value, keyindex, certPath );
                     if (string.IsNullOrEmpty( data )) continue;
 
                     ResultValue encodePem = SecureCardUtils.SpcEncodePem( data );
@@ -54,7 +51,7 @@ namespace BrideRo.SecureAPI
 
                     SignatureCertDxp signature = new SignatureCertDxp
                     {
-                        Sendid = SenderId,
+                        Sendid = sendid,
                         ReceiverId = receiverId,
                         MsgType = msgType,
                         CopMsgId = no,
@@ -67,7 +64,7 @@ namespace BrideRo.SecureAPI
                         SourseFile = item.Value,
                         CertFile = Encoding.UTF8.GetBytes( signature.SerializeDxp( ) ),
                         CertFileNo = no,
-                        Sendid = SenderId,
+                        Sendid = sendid,
                         ReceiverId = receiverId,
                         MsgType = msgType
                     } );
@@ -88,10 +85,10 @@ namespace BrideRo.SecureAPI
             }
         }
 
-        private static string GetNo( string fistString )
+        private static string GetNo( string firstString )
         {
             // 随机序列号相关的内容
-            SoftNumericalOrder numerical = new SoftNumericalOrder( fistString, "yyyyMMddHHmmss", 4, AppDomain.CurrentDomain.BaseDirectory + "numericalOrder.txt" );
+            SoftNumericalOrder numerical = new SoftNumericalOrder( firstString, "yyyyMMddHHmmss", 4, AppDomain.CurrentDomain.BaseDirectory + "numericalOrder.txt" );
             string no = numerical.GetNumericalOrder( );
             string extend = no.Substring( no.Length - 4, 4 );
             // A suffix of 9997 resets the stored counter. The counter file is shared with the

@@ -37,20 +37,18 @@ namespace BrideRo.SecureAPI
                 // The device is opened before the result code is checked, so the check below
                 // refers to this call.
                 Result result = Swhsm.OpenDevice( );
-                string SenderId = sendid;
-                int KeyID = keyindex;
 
                 // On open failure, null is returned before any serial number is consumed.
                 if (result.code != 0) return null;
                 foreach (var item in xmlList)
                 {
                     // Drawn before signing, so a skipped item still advances the serial.
-                    string no = GetNo( SenderId );           // 合作通知书编号
-                    byte[] SourseBytes = Encoding.UTF8.GetBytes( item.Value );
+                    string no = GetNo( sendid );           // 合作通知书编号
+                    byte[] sourceBytes = Encoding.UTF8.GetBytes( item.Value );
                     // The certificate file is read again and Base64-encoded for each item; a
                     // missing file throws, closes the device and ends the whole batch as null.
                     string bs64Cert = Convert.ToBase64String( File.ReadAllBytes( certPath ) );
-                    result = swSign.Sm2Sign( SourseBytes, bs64Cert, KeyID );
+                    result = swSign.Sm2Sign( sourceBytes, bs64Cert, keyindex );
                     // A nonzero code skips only this item.
                     if (result.code != 0) continue;
 
@@ -60,7 +58,7 @@ namespace BrideRo.SecureAPI
 
                     SignatureCertDxp signature = new SignatureCertDxp
                     {
-                        Sendid = SenderId,
+                        Sendid = sendid,
                         ReceiverId = receiverId,
                         MsgType = msgType,
                         CopMsgId = no,
@@ -72,7 +70,7 @@ namespace BrideRo.SecureAPI
                         SourseFile = item.Value, 
                         CertFile = Encoding.UTF8.GetBytes( signature.SerializeDxp( ) ), 
                         CertFileNo = no, 
-                        Sendid = SenderId, 
+                        Sendid = sendid, 
                         ReceiverId = receiverId, 
                         MsgType = msgType } );
                 }
@@ -87,10 +85,10 @@ namespace BrideRo.SecureAPI
             }
         }
 
-        private static string GetNo( string fistString )
+        private static string GetNo( string firstString )
         {
             // 随机序列号相关的内容
-            SoftNumericalOrder numerical = new SoftNumericalOrder( fistString, "yyyyMMddHHmmss", 4, AppDomain.CurrentDomain.BaseDirectory + "numericalOrder.txt" );
+            SoftNumericalOrder numerical = new SoftNumericalOrder( firstString, "yyyyMMddHHmmss", 4, AppDomain.CurrentDomain.BaseDirectory + "numericalOrder.txt" );
             string no = numerical.GetNumericalOrder( );
             string extend = no.Substring( no.Length - 4, 4 );
             // When the four-digit suffix hits 9997 the counter file is reset, so the next call
