@@ -31,7 +31,7 @@ public static class Program
         }
         foreach (CertFileInfo info in signed)
         {
-            string target = info.SourseFilePath + ".dxp.xml";
+            string target = info.SourceFilePath + ".dxp.xml";
             File.WriteAllBytes(target, info.CertFile);
             Console.WriteLine(info.CertFileNo + " " + target);
         }

@@ -57,8 +57,8 @@ namespace BrideRo.SecureAPI
 
                     fileInfos.Add( new CertFileInfo( )
                     {
-                        SourseFile = item.Value,
-                        SourseFilePath = item.Key,
+                        SourceFile = item.Value,
+                        SourceFilePath = item.Key,
                         CertFile = Encoding.UTF8.GetBytes( signature.SerializeDxp( ) ),
                         CertFileNo = no,
                         Sendid = sendId,

@@ -60,8 +60,8 @@ namespace BrideRo.SecureAPI
 
                     fileInfos.Add( new CertFileInfo( )
                     {
-                        SourseFilePath = item.Key,
-                        SourseFile = item.Value,
+                        SourceFilePath = item.Key,
+                        SourceFile = item.Value,
                         CertFile = Encoding.UTF8.GetBytes( signature.SerializeDxp( ) ),
                         CertFileNo = no,
                         Sendid = sendid,

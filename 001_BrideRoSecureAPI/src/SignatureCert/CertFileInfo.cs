@@ -8,11 +8,11 @@ namespace BrideRo.SecureAPI.SignatureCert
         /// <summary>
         /// 文件全路径
         /// </summary>
-        public string SourseFilePath { get; set; }
+        public string SourceFilePath { get; set; }
         /// <summary>
         /// 原文件名
         /// </summary>
-        public string SourseFile { get; set; }
+        public string SourceFile { get; set; }
         /// <summary>
         /// 文件Base64字节数组
         /// </summary>
