@@ -164,8 +164,6 @@ namespace BrideRo.SecureAPI.Core
             memStr.Dispose();
             reader.Dispose();
 
-            byte[] element1 = null;
-
             Result ret = null;
             // The SM3 digest that the DigestMethod in SignedInfo names.
             ResultValue digest = SecureCardUtils.GetSM3Digest(input);
@@ -193,7 +191,7 @@ namespace BrideRo.SecureAPI.Core
             memStr.Dispose();
             reader.Dispose();
 
-            return new Result(0, signinput, element1);
+            return new Result(0, signinput, null);
         }
 
         /// <summary>
@@ -219,7 +217,7 @@ namespace BrideRo.SecureAPI.Core
             string signatureText = "";
             Result ret = null;
 
-            ret = GetSignaturStr(infoc14N, signedvalue, certNo, X509Data);
+            ret = GetSignatureStr(infoc14N, signedvalue, certNo, X509Data);
             if (ret.code != 0)
             {
                 return ret;
@@ -258,9 +256,7 @@ namespace BrideRo.SecureAPI.Core
             signedinfo.Append(digestvalue);
             signedinfo.AppendLine("</ds:DigestValue></ds:Reference></ds:SignedInfo>");
 
-            // 确保这里也使用 UTF-8 编码
-            string getSignResult = Encoding.UTF8.GetString(Encoding.UTF8.GetBytes(signedinfo.ToString()));
-            return new Result(0, getSignResult, null);
+            return new Result(0, signedinfo.ToString(), null);
         }
 
         /// <summary>
@@ -271,7 +267,7 @@ namespace BrideRo.SecureAPI.Core
         /// <param name="certNo"></param>
         /// <param name="X509Data"></param>
         /// <returns></returns>
-        private static Result GetSignaturStr(string signinfo, string signedvalue, string certNo, string X509Data)
+        private static Result GetSignatureStr(string signinfo, string signedvalue, string certNo, string X509Data)
         {
             StringBuilder signature = new StringBuilder();
             signature.AppendLine("<ds:Signature xmlns:ds=\"http://www.w3.org/2000/09/xmldsig#\">");
@@ -291,9 +287,7 @@ namespace BrideRo.SecureAPI.Core
             signature.AppendLine("</ds:KeyInfo>");
             signature.AppendLine("</ds:Signature>");
 
-            // 确保这里也使用 UTF-8 编码
-            string getSignResult = Encoding.UTF8.GetString(Encoding.UTF8.GetBytes(signature.ToString()));
-            return new Result(0, getSignResult, null);
+            return new Result(0, signature.ToString(), null);
         }
     }
 }
