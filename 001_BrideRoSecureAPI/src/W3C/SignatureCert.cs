@@ -49,7 +49,7 @@ namespace BrideRo.SecureAPI.W3C
 
                 // The card signs the canonical SignedInfo text that carries the digest, not the
                 // message itself.
-                ResultValue signedData = SecureCardUtils.SpcSignData(CreatSignedInfoXml(digestText.Message, DigestMethod.Sha1, SignatureMethod.RsaSha1));
+                ResultValue signedData = SecureCardUtils.SpcSignData(CreateSignedInfoXml(digestText.Message, DigestMethod.Sha1, SignatureMethod.RsaSha1));
                 if (!signedData.IsSuccess)
                     return string.Empty;
 
@@ -60,14 +60,14 @@ namespace BrideRo.SecureAPI.W3C
                 // block omit X509Data.
                 ResultValue x509Text = SecureCardUtils.SpcGetSignCert();
                 //创建签名节点
-                string signature = new SignatureXMLByW3C(digestText.Message, signedData.Message, certNo.Message, x509Text.Message, DigestMethod.Sha1, SignatureMethod.RsaSha1).CreatSignatureXml();
+                string signature = new SignatureXMLByW3C(digestText.Message, signedData.Message, certNo.Message, x509Text.Message, DigestMethod.Sha1, SignatureMethod.RsaSha1).CreateSignatureXml();
                 //获取签名前的报文
                 int insertIndex = xml.LastIndexOf("</" + rootNodeName + ">", StringComparison.Ordinal);
                 // If the closing tag is not found, IndexOf gives -1 and Substring throws, which
                 // ends in the catch and an empty result.
-                string beforStr = xml.Substring(0, insertIndex);
+                string beforeStr = xml.Substring(0, insertIndex);
                 //合并签名串
-                string signedXml = beforStr + signature + "</" + rootNodeName + ">";
+                string signedXml = beforeStr + signature + "</" + rootNodeName + ">";
                 // Canonicalization runs after the splice, so the signature block and the message
                 // come out in the form the digest was taken over.
                 return XmlDsigExcC14NTransformUtils.XmlC14NTransform(signedXml);
@@ -109,7 +109,7 @@ namespace BrideRo.SecureAPI.W3C
                 if (!digestText.IsSuccess)
                     return string.Empty;
 
-                ResultValue signedData = SecureCardUtils.SpcSignData(CreatSignedInfoXml(digestText.Message));
+                ResultValue signedData = SecureCardUtils.SpcSignData(CreateSignedInfoXml(digestText.Message));
                 if (!signedData.IsSuccess)
                     return string.Empty;
 
@@ -118,12 +118,12 @@ namespace BrideRo.SecureAPI.W3C
                     return string.Empty;
                 ResultValue x509Text = SecureCardUtils.SpcGetSignCert();
                 //创建签名节点
-                string signature = new SignatureXMLByW3C(digestText.Message, signedData.Message, certNo.Message, x509Text.Message).CreatSignatureXml();
+                string signature = new SignatureXMLByW3C(digestText.Message, signedData.Message, certNo.Message, x509Text.Message).CreateSignatureXml();
                 //获取签名前的报文
                 int insertIndex = xml.LastIndexOf("</" + rootNodeName + ">", StringComparison.Ordinal);
-                string beforStr = xml.Substring(0, insertIndex);
+                string beforeStr = xml.Substring(0, insertIndex);
                 //合并签名串
-                string signedXml = beforStr + signature + "</" + rootNodeName + ">";
+                string signedXml = beforeStr + signature + "</" + rootNodeName + ">";
                 return XmlDsigExcC14NTransformUtils.XmlC14NTransform(signedXml);
             }
             catch (Exception ex)
@@ -137,7 +137,7 @@ namespace BrideRo.SecureAPI.W3C
         /// The ceb and xsi prefixes are declared so the SignedInfo text that gets signed carries
         /// the same namespace context as when it sits inside the message.
         /// </summary>
-        public static string CreatSignedInfoXml(string digestValue, string digestMethod = null, string signatureMethod = null)
+        public static string CreateSignedInfoXml(string digestValue, string digestMethod = null, string signatureMethod = null)
         {
             //创建签名XML节点
             var signedInfo = new SignedInfo(digestMethod, signatureMethod) { Reference = { DigestValue = digestValue } };

@@ -27,7 +27,7 @@ namespace BrideRo.SecureAPI.W3C
         {
             try
             {
-                var mgs = new DxpMsg();
+                var msg = new DxpMsg();
                 var inInfo = new TransInfo
                                  { CopMsgId = CopMsgId, SenderId = Sendid };
                 inInfo.ReceiverIds.Add(ReceiverId);
@@ -35,9 +35,9 @@ namespace BrideRo.SecureAPI.W3C
                 // 2024-01-05T09:30:00.
                 inInfo.CreatTime = string.Format("{0:s}", DateTime.Now);
                 inInfo.MsgType = MsgType;
-                mgs.TransInfo = inInfo;
-                mgs.Data = Data;
-                return SerializeUtils.SerializerToXmlDxp(mgs);
+                msg.TransInfo = inInfo;
+                msg.Data = Data;
+                return SerializeUtils.SerializerToXmlDxp(msg);
             }
             catch
             {

@@ -37,7 +37,7 @@ namespace BrideRo.SecureAPI.W3C
             _signatureMethod = signatureMethod;
         }
 
-        public string CreatSignatureXml()
+        public string CreateSignatureXml()
         {
             //创建xml文档对象
             var signature = new Signature

@@ -34,7 +34,7 @@ namespace BrideRo.SecureAPI.W3C
                 ResultValue digestText = SecureSDFUtils.SpcSha1Digest(phSessionHandle, XmlDsigExcC14NTransformUtils.XmlC14NTransform(xml));
                 // Signing runs before the digest result is checked, so a failed digest still
                 // reaches the device call; the checks below reject either failure.
-                ResultValue signedData = SecureSDFUtils.SpcSignData(phSessionHandle, keyindex, CreatSignedInfoXml(digestText.Message));
+                ResultValue signedData = SecureSDFUtils.SpcSignData(phSessionHandle, keyindex, CreateSignedInfoXml(digestText.Message));
                 //获得数字签名
                 if (!digestText.IsSuccess)
                     return string.Empty;
@@ -47,12 +47,12 @@ namespace BrideRo.SecureAPI.W3C
                 // Its success flag is not checked; empty text leaves X509Data out of the block.
                 ResultValue x509Text = SecureSDFUtils.SpcGetSignCert(signCert);
                 //创建签名节点
-                string signature = new SignatureXMLByW3C(digestText.Message, signedData.Message, certNo.Message, x509Text.Message, DigestMethod.Sha1).CreatSignatureXml();
+                string signature = new SignatureXMLByW3C(digestText.Message, signedData.Message, certNo.Message, x509Text.Message, DigestMethod.Sha1).CreateSignatureXml();
                 //获取签名前的报文
                 int insertIndex = xml.LastIndexOf("</" + rootNodeName + ">", StringComparison.Ordinal);
-                string beforStr = xml.Substring(0, insertIndex);
+                string beforeStr = xml.Substring(0, insertIndex);
                 //合并签名串
-                string signedXml = beforStr + signature + "</" + rootNodeName + ">";
+                string signedXml = beforeStr + signature + "</" + rootNodeName + ">";
                 return XmlDsigExcC14NTransformUtils.XmlC14NTransform(signedXml);
             }
             catch (Exception ex)
@@ -62,7 +62,7 @@ namespace BrideRo.SecureAPI.W3C
             }
         }
 
-        public static string CreatSignedInfoXml(string digestValue)
+        public static string CreateSignedInfoXml(string digestValue)
         {
             //创建签名XML节点
             // The device's digest is SHA-1, so SignedInfo names it.
