@@ -95,7 +95,7 @@ namespace BrideRo.SecureAPI
         /// 国密099改造，采用sm3算摘要算法
         /// </summary>
         [DllImport("cus\\SPSecureAPI.dll", EntryPoint = "SpcSM3Digest")]
-        private static extern uint _SpcSM3Digest(byte[] szInfo, uint nInfoLen, [MarshalAs(UnmanagedType.LPArray)] byte[] szSha1, ref uint nSha1Len);
+        private static extern uint _SpcSM3Digest(byte[] szInfo, uint nInfoLen, [MarshalAs(UnmanagedType.LPArray)] byte[] szSm3, ref uint nSm3Len);
 
         /// <summary>
         /// 获取算法因子
@@ -572,22 +572,22 @@ namespace BrideRo.SecureAPI
         /// <summary>
         /// 国密099改造，增加sm3算法摘要函数
         /// </summary>
-        public static uint SpcSM3Diges(string szInfo, out string szSha1PEM, out byte[] szSha1ByteArray)
+        public static uint SpcSM3Digest(string szInfo, out string szSm3PEM, out byte[] szSm3ByteArray)
         {
             byte[] infoByte = utf8Encoding.GetBytes(szInfo);
             uint len = (uint)infoByte.Length;
-            uint sha1Len = 0x100;
-            byte[] tem = new byte[sha1Len];
-            int num2 = (int)_SpcSM3Digest(infoByte, len, tem, ref sha1Len);
+            uint sm3Len = 0x100;
+            byte[] tem = new byte[sm3Len];
+            int num2 = (int)_SpcSM3Digest(infoByte, len, tem, ref sm3Len);
             if (num2 != 0)
             {
-                szSha1PEM = string.Empty;
-                szSha1ByteArray = new byte[0];
+                szSm3PEM = string.Empty;
+                szSm3ByteArray = new byte[0];
                 return (uint)num2;
             }
-            szSha1ByteArray = new byte[sha1Len];
-            Array.Copy(tem, szSha1ByteArray, sha1Len);
-            num2 = (int)SpcEncodePEM(szSha1ByteArray, out szSha1PEM);
+            szSm3ByteArray = new byte[sm3Len];
+            Array.Copy(tem, szSm3ByteArray, sm3Len);
+            num2 = (int)SpcEncodePEM(szSm3ByteArray, out szSm3PEM);
             if (num2 != 0)
             {
                 return (uint)num2;
@@ -657,8 +657,7 @@ namespace BrideRo.SecureAPI
         public static uint SpcSignDataNoHash(byte[] inHash, out string SignDataPEM, out byte[] SignDataByteArray)
         {
             uint inLen = (uint)inHash.Length;
-            // 0x800 is the same 2048-byte margin as INIT_LEN.
-            uint len = (uint)(inHash.Length + 0x800);
+            uint len = inLen + INIT_LEN;
             byte[] tem = new byte[len];
             int num2 = (int)_SpcSignDataNoHash(inHash, inLen, tem, ref len);
             if (num2 != 0)
@@ -693,9 +692,9 @@ namespace BrideRo.SecureAPI
             byte[] inData = gb2312Encoding.GetBytes(inPemData);
             // The buffer is sized from the GB2312 length of the base64 text, which is larger than
             // the decoded data, so it exceeds what the other signing methods allocate.
-            byte[] SignDataByteArray = new byte[inData.Length + 0x800];
+            byte[] SignDataByteArray = new byte[inData.Length + INIT_LEN];
             SignDataPEM = null;
-            uint SignDataLen = (uint)(inData.Length + 0x800);
+            uint SignDataLen = (uint)(inData.Length + INIT_LEN);
             try
             {
                 // The input is treated as plain base64, not as a PEM block with header lines; text

@@ -82,7 +82,7 @@ public class CardCallsTests
     {
         string pem, signature;
         byte[] hash, sign;
-        Assert.Equal(0u, WSSPSecureAPI.SpcSM3Diges("报文", out pem, out hash));
+        Assert.Equal(0u, WSSPSecureAPI.SpcSM3Digest("报文", out pem, out hash));
         Assert.Equal(DigestUtilities.CalculateDigest("SM3", Encoding.UTF8.GetBytes("报文")), hash);
         Assert.Equal(0u, WSSPSecureAPI.SpcVerifyPIN(Card.Pin));
         Assert.Equal(0u, WSSPSecureAPI.SpcSignDataNoHash(hash, out signature, out sign));
