@@ -148,7 +148,7 @@ namespace BrideRo.SecureAPI
         {
             // The environment is cleared before the lock is released, so no other process can open
             // the key while this session is still being torn down.
-            uint num = SpcClearEnv();
+            uint ret = SpcClearEnv();
             try
             {
                 // ReleaseMutex throws when the calling thread does not own the mutex, for example
@@ -159,7 +159,7 @@ namespace BrideRo.SecureAPI
             catch
             {
             }
-            return num;
+            return ret;
         }
 
         public static uint GetValidTimeFromCert(byte[] cert, out DateTime startTime, out DateTime endTime)
@@ -170,17 +170,17 @@ namespace BrideRo.SecureAPI
             StringBuilder endstr = new StringBuilder(14);
             startTime = DateTime.MinValue;
             endTime = DateTime.MinValue;
-            uint num = _SpcGetValidTimeFromCert(cert, (cert == null) ? 0 : ((uint)cert.Length), startstr, endstr);
-            if (num != 0)
+            uint ret = _SpcGetValidTimeFromCert(cert, (cert == null) ? 0 : ((uint)cert.Length), startstr, endstr);
+            if (ret != 0)
             {
-                return num;
+                return ret;
             }
             // The native call must fill each buffer with at least 14 characters in yyyyMMddHHmmss
             // form; a shorter string makes Substring throw, and ParseExact throws on any other
             // layout, so these exceptions escape instead of becoming an error code.
             startTime = DateTime.ParseExact(startstr.ToString().Substring(0, 14), "yyyyMMddHHmmss", null);
             endTime = DateTime.ParseExact(endstr.ToString().Substring(0, 14), "yyyyMMddHHmmss", null);
-            return num;
+            return ret;
         }
 
         public static uint SpcChangePin(string oldPin, string newPin)
@@ -205,29 +205,29 @@ namespace BrideRo.SecureAPI
             byte[] tempOut = new byte[datalen];
             // On success the native side overwrites datalen with the number of bytes written, and
             // only that prefix is copied out.
-            int num2 = (int)_SpcDecodePEM(tempIn, inLen, tempOut, ref datalen);
-            if (num2 != 0)
+            uint ret = _SpcDecodePEM(tempIn, inLen, tempOut, ref datalen);
+            if (ret != 0)
             {
                 outData = new byte[0];
-                return (uint)num2;
+                return ret;
             }
             outData = new byte[datalen];
             Array.Copy(tempOut, outData, datalen);
-            return (uint)num2;
+            return ret;
         }
 
         public static uint SpcDecodePEM(string inData, out string outDataStr, out byte[] outData)
         {
-            int num = (int)SpcDecodePEM(inData, out outData);
-            if (num != 0)
+            uint ret = SpcDecodePEM(inData, out outData);
+            if (ret != 0)
             {
                 outDataStr = string.Empty;
-                return (uint)num;
+                return ret;
             }
             // Only meaningful when the decoded bytes are UTF-8 text; binary content such as a
             // certificate yields replacement characters.
             outDataStr = utf8Encoding.GetString(outData);
-            return (uint)num;
+            return ret;
         }
 
         public static uint SpcEncodePEM(byte[] btData, out string PEM)
@@ -238,16 +238,16 @@ namespace BrideRo.SecureAPI
             // The multiplication is done in uint, so inputs above about 1 GB wrap around.
             uint datalen = ((inLen * 4) / 3) + 100;
             byte[] tempOut = new byte[datalen];
-            int num2 = (int)_SpcEncodePEM(btData, inLen, tempOut, ref datalen);
-            if (num2 != 0)
+            uint ret = _SpcEncodePEM(btData, inLen, tempOut, ref datalen);
+            if (ret != 0)
             {
                 PEM = string.Empty;
-                return (uint)num2;
+                return ret;
             }
             byte[] pemtemp = new byte[datalen];
             Array.Copy(tempOut, pemtemp, datalen);
             PEM = utf8Encoding.GetString(pemtemp);
-            return (uint)num2;
+            return ret;
         }
 
         public static uint SpcEncodePEM(string inData, out string PEM)
@@ -256,16 +256,16 @@ namespace BrideRo.SecureAPI
             uint inLen = (uint)tempIn.Length;
             uint datalen = ((inLen * 4) / 3) + 100;
             byte[] tempOut = new byte[datalen];
-            int num2 = (int)_SpcEncodePEM(tempIn, inLen, tempOut, ref datalen);
-            if (num2 != 0)
+            uint ret = _SpcEncodePEM(tempIn, inLen, tempOut, ref datalen);
+            if (ret != 0)
             {
                 PEM = string.Empty;
-                return (uint)num2;
+                return ret;
             }
             byte[] pemtemp = new byte[datalen];
             Array.Copy(tempOut, pemtemp, datalen);
             PEM = utf8Encoding.GetString(pemtemp);
-            return (uint)num2;
+            return ret;
         }
 
         public static uint SpcGetCardAttachInfo(out string attachInfoPEM, out byte[] attachInfo)
@@ -274,23 +274,23 @@ namespace BrideRo.SecureAPI
             // both certificates.
             uint len = 0x1000;
             byte[] tem = new byte[len];
-            int num2 = (int)_SpcGetCardAttachInfo(tem, ref len);
-            if (num2 != 0)
+            uint ret = _SpcGetCardAttachInfo(tem, ref len);
+            if (ret != 0)
             {
                 attachInfoPEM = string.Empty;
                 attachInfo = new byte[0];
-                return (uint)num2;
+                return ret;
             }
             attachInfo = new byte[len];
             Array.Copy(tem, attachInfo, len);
             // The raw bytes stay in attachInfo even if PEM encoding fails, so on that path the
             // byte output is filled while the PEM string is empty.
-            num2 = (int)SpcEncodePEM(attachInfo, out attachInfoPEM);
-            if (num2 != 0)
+            ret = SpcEncodePEM(attachInfo, out attachInfoPEM);
+            if (ret != 0)
             {
-                return (uint)num2;
+                return ret;
             }
-            return (uint)num2;
+            return ret;
         }
 
         public static uint SpcGetCardID(out string cardId)
@@ -299,132 +299,132 @@ namespace BrideRo.SecureAPI
             // reports the real length back through len.
             uint len = 100;
             byte[] tem = new byte[len];
-            int num2 = (int)_SpcGetCardID(tem, ref len);
-            if (num2 != 0)
+            uint ret = _SpcGetCardID(tem, ref len);
+            if (ret != 0)
             {
                 cardId = string.Empty;
-                return (uint)num2;
+                return ret;
             }
             byte[] data = new byte[len];
             Array.Copy(tem, data, len);
             // Card fields are decoded as GB2312, not UTF-8 as used for the input strings elsewhere
             // in this class.
             cardId = gb2312Encoding.GetString(data);
-            return (uint)num2;
+            return ret;
         }
 
         public static uint SpcGetCardUserInfo(out string userInfo)
         {
             uint len = 2048;
             byte[] tem = new byte[len];
-            int num2 = (int)_SpcGetCardUserInfo(tem, ref len);
-            if (num2 != 0)
+            uint ret = _SpcGetCardUserInfo(tem, ref len);
+            if (ret != 0)
             {
                 userInfo = string.Empty;
-                return (uint)num2;
+                return ret;
             }
             byte[] data = new byte[len];
             Array.Copy(tem, data, len);
             userInfo = gb2312Encoding.GetString(data);
-            return (uint)num2;
+            return ret;
         }
 
         public static uint SpcGetCertNo(out string CertNo)
         {
             uint len = 100;
             byte[] tem = new byte[len];
-            int num2 = (int)_SpcGetCertNo(tem, ref len);
-            if (num2 != 0)
+            uint ret = _SpcGetCertNo(tem, ref len);
+            if (ret != 0)
             {
                 CertNo = string.Empty;
-                return (uint)num2;
+                return ret;
             }
             byte[] data = new byte[len];
             Array.Copy(tem, data, len);
             CertNo = gb2312Encoding.GetString(data);
-            return (uint)num2;
+            return ret;
         }
 
         public static uint SpcGetEntID(out string EntID)
         {
             uint len = 0x80;
             byte[] tem = new byte[len];
-            int num2 = (int)_SpcGetEntID(tem, ref len);
-            if (num2 != 0)
+            uint ret = _SpcGetEntID(tem, ref len);
+            if (ret != 0)
             {
                 EntID = string.Empty;
-                return (uint)num2;
+                return ret;
             }
             byte[] data = new byte[len];
             Array.Copy(tem, data, len);
             EntID = gb2312Encoding.GetString(data);
-            return (uint)num2;
+            return ret;
         }
 
         public static uint SpcGetEntMode(out string entMode)
         {
             uint len = 0x80;
             byte[] tem = new byte[len];
-            int num2 = (int)_SpcGetEntMode(tem, ref len);
-            if (num2 != 0)
+            uint ret = _SpcGetEntMode(tem, ref len);
+            if (ret != 0)
             {
                 entMode = string.Empty;
-                return (uint)num2;
+                return ret;
             }
             byte[] data = new byte[len];
             Array.Copy(tem, data, len);
             entMode = gb2312Encoding.GetString(data);
-            return (uint)num2;
+            return ret;
         }
 
         public static uint SpcGetEntName(out string EntName)
         {
             uint len = 0x100;
             byte[] tem = new byte[len];
-            int num2 = (int)_SpcGetEntName(tem, ref len);
-            if (num2 != 0)
+            uint ret = _SpcGetEntName(tem, ref len);
+            if (ret != 0)
             {
                 EntName = string.Empty;
-                return (uint)num2;
+                return ret;
             }
             byte[] data = new byte[len];
             Array.Copy(tem, data, len);
             EntName = gb2312Encoding.GetString(data);
-            return (uint)num2;
+            return ret;
         }
 
         public static uint SpcGetEnvCert(out byte[] envCertByteArray)
         {
             uint len = 0x1000;
             byte[] cert = new byte[len];
-            int num2 = (int)_SpcGetEnvCert(cert, ref len);
-            if (num2 != 0)
+            uint ret = _SpcGetEnvCert(cert, ref len);
+            if (ret != 0)
             {
                 envCertByteArray = new byte[0];
-                return (uint)num2;
+                return ret;
             }
             envCertByteArray = new byte[len];
             Array.Copy(cert, envCertByteArray, len);
-            return (uint)num2;
+            return ret;
         }
 
         public static uint SpcGetEnvCert(out string envCertPEM, out byte[] envCertByteArray)
         {
-            int num = (int)SpcGetEnvCert(out envCertByteArray);
-            if (num != 0)
+            uint ret = SpcGetEnvCert(out envCertByteArray);
+            if (ret != 0)
             {
                 envCertPEM = string.Empty;
                 // Resets the array already set empty by the inner call so both outputs read as
                 // empty on failure.
                 envCertByteArray = new byte[0];
-                return (uint)num;
+                return ret;
             }
-            num = (int)SpcEncodePEM(envCertByteArray, out envCertPEM);
-            if (num != 0)
+            ret = SpcEncodePEM(envCertByteArray, out envCertPEM);
+            if (ret != 0)
             {
-                return (uint)num;
+                return ret;
             }
-            return (uint)num;
+            return ret;
         }
 
         public static string SpcGetErrMsg(uint errCode)
@@ -441,48 +441,48 @@ namespace BrideRo.SecureAPI
         {
             uint len = 0x1000;
             byte[] cert = new byte[len];
-            int num2 = (int)_SpcGetSignCert(cert, ref len);
-            if (num2 != 0)
+            uint ret = _SpcGetSignCert(cert, ref len);
+            if (ret != 0)
             {
                 certByteArray = new byte[0];
-                return (uint)num2;
+                return ret;
             }
             certByteArray = new byte[len];
             Array.Copy(cert, certByteArray, len);
-            return (uint)num2;
+            return ret;
         }
 
         public static uint SpcGetSignCert(out string certPEM, out byte[] certByteArray)
         {
-            int num = (int)SpcGetSignCert(out certByteArray);
-            if (num != 0)
+            uint ret = SpcGetSignCert(out certByteArray);
+            if (ret != 0)
             {
                 certPEM = string.Empty;
                 certByteArray = new byte[0];
-                return (uint)num;
+                return ret;
             }
-            num = (int)SpcEncodePEM(certByteArray, out certPEM);
-            if (num != 0)
+            ret = SpcEncodePEM(certByteArray, out certPEM);
+            if (ret != 0)
             {
-                return (uint)num;
+                return ret;
             }
-            return (uint)num;
+            return ret;
         }
 
         public static uint SpcGetUName(out string UserName)
         {
             uint len = 0x80;
             byte[] tem = new byte[len];
-            int num2 = (int)_SpcGetUName(tem, ref len);
-            if (num2 != 0)
+            uint ret = _SpcGetUName(tem, ref len);
+            if (ret != 0)
             {
                 UserName = string.Empty;
-                return (uint)num2;
+                return ret;
             }
             byte[] data = new byte[len];
             Array.Copy(tem, data, len);
             UserName = gb2312Encoding.GetString(data);
-            return (uint)num2;
+            return ret;
         }
 
         public static uint SpcInitEnvEx()
@@ -497,21 +497,21 @@ namespace BrideRo.SecureAPI
             // must be reported by the native call as an error.
             uint len = inLen + INIT_LEN;
             byte[] tem = new byte[len];
-            int num2 = (int)_SpcRSADecrypt(szInData, inLen, tem, ref len);
-            if (num2 != 0)
+            uint ret = _SpcRSADecrypt(szInData, inLen, tem, ref len);
+            if (ret != 0)
             {
                 szOutDataByteArray = new byte[0];
                 szOutDataPEM = string.Empty;
-                return (uint)num2;
+                return ret;
             }
             szOutDataByteArray = new byte[len];
             Array.Copy(tem, szOutDataByteArray, len);
-            num2 = (int)SpcEncodePEM(szOutDataByteArray, out szOutDataPEM);
-            if (num2 != 0)
+            ret = SpcEncodePEM(szOutDataByteArray, out szOutDataPEM);
+            if (ret != 0)
             {
-                return (uint)num2;
+                return ret;
             }
-            return (uint)num2;
+            return ret;
         }
 
         public static uint SpcRSAEncrypt(byte[] szCert, byte[] szInData, out byte[] szOutDataByteArray, out string szOutDataPEM)
@@ -522,21 +522,21 @@ namespace BrideRo.SecureAPI
             uint len = INIT_LEN;
             byte[] tem = new byte[len];
             // szCert and szInData must not be null; their Length is read before the native call.
-            int num2 = (int)_SpcRSAEncrypt(szCert, (uint)szCert.Length, szInData, inLen, tem, ref len);
-            if (num2 != 0)
+            uint ret = _SpcRSAEncrypt(szCert, (uint)szCert.Length, szInData, inLen, tem, ref len);
+            if (ret != 0)
             {
                 szOutDataByteArray = new byte[0];
                 szOutDataPEM = string.Empty;
-                return (uint)num2;
+                return ret;
             }
             szOutDataByteArray = new byte[len];
             Array.Copy(tem, szOutDataByteArray, len);
-            num2 = (int)SpcEncodePEM(szOutDataByteArray, out szOutDataPEM);
-            if (num2 != 0)
+            ret = SpcEncodePEM(szOutDataByteArray, out szOutDataPEM);
+            if (ret != 0)
             {
-                return (uint)num2;
+                return ret;
             }
-            return (uint)num2;
+            return ret;
         }
 
         public static uint SpcSetInitEnvPriority(string szInitEnvPriority)
@@ -552,21 +552,21 @@ namespace BrideRo.SecureAPI
             // comes back in sha1Len.
             uint sha1Len = 0x100;
             byte[] tem = new byte[sha1Len];
-            int num2 = (int)_SpcSHA1Digest(infoByte, len, tem, ref sha1Len);
-            if (num2 != 0)
+            uint ret = _SpcSHA1Digest(infoByte, len, tem, ref sha1Len);
+            if (ret != 0)
             {
                 szSha1PEM = string.Empty;
                 szSha1ByteArray = new byte[0];
-                return (uint)num2;
+                return ret;
             }
             szSha1ByteArray = new byte[sha1Len];
             Array.Copy(tem, szSha1ByteArray, sha1Len);
-            num2 = (int)SpcEncodePEM(szSha1ByteArray, out szSha1PEM);
-            if (num2 != 0)
+            ret = SpcEncodePEM(szSha1ByteArray, out szSha1PEM);
+            if (ret != 0)
             {
-                return (uint)num2;
+                return ret;
             }
-            return (uint)num2;
+            return ret;
         }
 
         /// <summary>
@@ -578,21 +578,21 @@ namespace BrideRo.SecureAPI
             uint len = (uint)infoByte.Length;
             uint sm3Len = 0x100;
             byte[] tem = new byte[sm3Len];
-            int num2 = (int)_SpcSM3Digest(infoByte, len, tem, ref sm3Len);
-            if (num2 != 0)
+            uint ret = _SpcSM3Digest(infoByte, len, tem, ref sm3Len);
+            if (ret != 0)
             {
                 szSm3PEM = string.Empty;
                 szSm3ByteArray = new byte[0];
-                return (uint)num2;
+                return ret;
             }
             szSm3ByteArray = new byte[sm3Len];
             Array.Copy(tem, szSm3ByteArray, sm3Len);
-            num2 = (int)SpcEncodePEM(szSm3ByteArray, out szSm3PEM);
-            if (num2 != 0)
+            ret = SpcEncodePEM(szSm3ByteArray, out szSm3PEM);
+            if (ret != 0)
             {
-                return (uint)num2;
+                return ret;
             }
-            return (uint)num2;
+            return ret;
         }
 
         public static uint SpcSignBytesData(byte[] inData, out string SignDataPEM, out byte[] SignDataByteArray)
@@ -602,21 +602,21 @@ namespace BrideRo.SecureAPI
             // 2148.
             uint len = inLen + INIT_LEN;
             byte[] tem = new byte[len];
-            int num2 = (int)_SpcSignData(inData, inLen, tem, ref len);
-            if (num2 != 0)
+            uint ret = _SpcSignData(inData, inLen, tem, ref len);
+            if (ret != 0)
             {
                 SignDataPEM = string.Empty;
                 SignDataByteArray = new byte[0];
-                return (uint)num2;
+                return ret;
             }
             SignDataByteArray = new byte[len];
             Array.Copy(tem, SignDataByteArray, len);
-            num2 = (int)SpcEncodePEM(SignDataByteArray, out SignDataPEM);
-            if (num2 != 0)
+            ret = SpcEncodePEM(SignDataByteArray, out SignDataPEM);
+            if (ret != 0)
             {
-                return (uint)num2;
+                return ret;
             }
-            return (uint)num2;
+            return ret;
         }
 
         public static uint SpcSignData(string inData, out string SignDataPEM, out byte[] SignDataByteArray)
@@ -636,21 +636,21 @@ namespace BrideRo.SecureAPI
             uint len = inLen + INIT_LEN;
             byte[] tem1 = new byte[len];
 
-            int num2 = (int)_Sign(tem, inLen, tem1, ref len, pwd);
-            if (num2 != 0)
+            uint ret = _Sign(tem, inLen, tem1, ref len, pwd);
+            if (ret != 0)
             {
                 SignDataPEM = string.Empty;
                 SignDataByteArray = new byte[0];
-                return (uint)num2;
+                return ret;
             }
             SignDataByteArray = new byte[len];
             Array.Copy(tem1, SignDataByteArray, len);
-            num2 = (int)SpcEncodePEM(SignDataByteArray, out SignDataPEM);
-            if (num2 != 0)
+            ret = SpcEncodePEM(SignDataByteArray, out SignDataPEM);
+            if (ret != 0)
             {
-                return (uint)num2;
+                return ret;
             }
-            return (uint)num2;
+            return ret;
         }
 
 
@@ -659,21 +659,21 @@ namespace BrideRo.SecureAPI
             uint inLen = (uint)inHash.Length;
             uint len = inLen + INIT_LEN;
             byte[] tem = new byte[len];
-            int num2 = (int)_SpcSignDataNoHash(inHash, inLen, tem, ref len);
-            if (num2 != 0)
+            uint ret = _SpcSignDataNoHash(inHash, inLen, tem, ref len);
+            if (ret != 0)
             {
                 SignDataPEM = string.Empty;
                 SignDataByteArray = new byte[0];
-                return (uint)num2;
+                return ret;
             }
             SignDataByteArray = new byte[len];
             Array.Copy(tem, SignDataByteArray, len);
-            num2 = (int)SpcEncodePEM(SignDataByteArray, out SignDataPEM);
-            if (num2 != 0)
+            ret = SpcEncodePEM(SignDataByteArray, out SignDataPEM);
+            if (ret != 0)
             {
-                return (uint)num2;
+                return ret;
             }
-            return (uint)num2;
+            return ret;
         }
 
         /// <summary>
