@@ -634,9 +634,9 @@ namespace BrideRo.SecureAPI
             byte[] tem = utf8Encoding.GetBytes(inData);
             uint inLen = (uint)tem.Length;
             uint len = inLen + INIT_LEN;
-            byte[] tem1 = new byte[len];
+            byte[] sign = new byte[len];
 
-            uint ret = _Sign(tem, inLen, tem1, ref len, pwd);
+            uint ret = _Sign(tem, inLen, sign, ref len, pwd);
             if (ret != 0)
             {
                 SignDataPEM = string.Empty;
@@ -644,7 +644,7 @@ namespace BrideRo.SecureAPI
                 return ret;
             }
             SignDataByteArray = new byte[len];
-            Array.Copy(tem1, SignDataByteArray, len);
+            Array.Copy(sign, SignDataByteArray, len);
             ret = SpcEncodePEM(SignDataByteArray, out SignDataPEM);
             if (ret != 0)
             {
