@@ -114,7 +114,7 @@ namespace BrideRo.SecureAPI
                     return new ResultValue { IsSuccess = false, Code = signflag, Message = "获取设备算法标识失败！" };
                 }
                 result.IsSuccess = true;
-                // 131328 is the device flag value this code maps to SM2. Any other successful flag
+                // SGD_SM2_1 is the device flag value this code maps to SM2. Any other successful flag
                 // value, including 0, is reported as RSA.
                 if (uiDevSignFlag == SGD.SGD_SM2_1)
                 {
